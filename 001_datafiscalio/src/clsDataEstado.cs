@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using util.fiscal.io;
+
+namespace data.fiscal.io
+{
+    /// <summary>
+    /// Reference list of states kept in a static cache loaded once per process.
+    /// </summary>
+    public class clsDataEstado : clsAbsDataAccess<Estado>
+    {
+        static object varObjLock = new object();
+        /// <summary>
+        /// Last state returned, shared by all instances; it is read and replaced without the lock.
+        /// </summary>
+        static Estado _clsBuffer = new Estado();
+        static List<Estado> _clsBufferList = new List<Estado>();
+
+        public async Task<Estado> funcGetItemByKeyAsync(string pCode)
+        {
+            if (string.IsNullOrEmpty(pCode))
+            {
+                return null;
+            }
+            if (pCode.Equals(_clsBuffer.Code))
+            {
+                // Returns a clone here, while the lookup below returns the cached object itself.
+                return _clsBuffer.GetClone();
+            }
+            _clsBuffer = new Estado();
+            if (_clsBufferList.Count <= 0)
+            {
+                // The first lookup always loads the list with the extra AN and blank entries.
+                await funcGetListAsync(true);
+            }
+            var varEstado = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.Code, pCode));
+            if (varEstado != null)
+            {
+                _clsBuffer = varEstado.GetClone();
+            }
+            return varEstado;
+        }
+
+        public async Task<Estado> funcGetItemBySiglaAsync(string pSigla)
+        {
+            if (string.IsNullOrEmpty(pSigla))
+            {
+                return null;
+            }
+            if (pSigla.Equals(_clsBuffer.Sigla))
+            {
+                return _clsBuffer.GetClone();
+            }
+            _clsBuffer = new Estado();
+            if (_clsBufferList.Count <= 0)
+            {
+                await funcGetListAsync(true);
+            }
+            var varEstado = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.Sigla, pSigla));
+            if (varEstado != null)
+            {
+                _clsBuffer = varEstado.GetClone();
+            }
+            return varEstado;
+        }
+
+        public async Task<List<Estado>> funcGetListAsync(bool pWthAN)
+        {
+            // Once loaded the cached list is returned whatever pWthAN is, and callers get the
+            // shared list itself.
+            if (_clsBufferList.Count > 0)
+            {
+                return _clsBufferList;
+            }
+            string varSqlStr = "Sigla ASC";
+            var varRetFunc = await funcGetByFilterAsync("", varSqlStr);
+            if (pWthAN)
+            {
+                // Adds a national entry, code "00" and sigla "AN", and a blank entry, before
+                // sorting by name.
+                varRetFunc.Add(new Estado { Code = "00", Sigla = "AN", Nome = "Nacional" });
+                varRetFunc.Add(new Estado { Code = "", Sigla = "", Nome = "" });
+            }
+            // The database order by Sigla is replaced here by an order by Nome, with null names
+            // sorted as empty.
+            varRetFunc = varRetFunc.OrderBy(r => clsFunction.funcGetValue(r.Nome, "")).ToList();
+            lock (varObjLock)
+            {
+                _clsBufferList = varRetFunc;
+            }
+            return varRetFunc;
+        }
+    }
+}

@@ -442,7 +442,7 @@ namespace data.fiscal.io
       List<T> varReturn = new List<T>();
       try
       {
-        varStringSql = pclsDatabase.funcGetSqlPage<T>();
+        varStringSql = pclsDatabase.funcGetSqlPage<T>("", "");
         varStringSql = funcSqlReplace(pclsDatabase, varStringSql);
         Stopwatch varWatcher = new Stopwatch();
         if (clsFunction.IsSqlTracer)
@@ -504,7 +504,7 @@ namespace data.fiscal.io
       }
     }
 
-    protected async Task<Int64> funcGetAbsTotalAsync(string pFilter, string pGroupBy)
+    protected async Task<Int64> funcGetAbsTotalAsync(string pFilter = "", string pGroupBy = "")
     {
 
       string varStringSql = string.Empty;

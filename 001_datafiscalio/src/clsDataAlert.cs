@@ -21,7 +21,7 @@ namespace data.fiscal.io
         #endregion
 
         #region const
-        public clsDataAlert(Configuration pclsConfig) : base("", "")
+        public clsDataAlert(Configuration pclsConfig) : base()
         {
             _clsConfig = pclsConfig;
         }

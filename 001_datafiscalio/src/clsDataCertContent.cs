@@ -27,7 +27,7 @@ namespace data.fiscal.io
 
         #region const
 
-        public clsDataCertContent() : base("", "")
+        public clsDataCertContent() : base()
         {
 
         }

@@ -36,7 +36,7 @@ namespace data.fiscal.io
 
         #region const
 
-        public clsDataChannel() : base("", "")
+        public clsDataChannel() : base()
         {
             
         }

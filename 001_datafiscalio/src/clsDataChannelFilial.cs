@@ -24,7 +24,7 @@ namespace data.fiscal.io
 
         #region const
 
-        public clsDataChannelFilial() : base("", "")
+        public clsDataChannelFilial() : base()
         {
             
         }

@@ -231,7 +231,7 @@ namespace data.fiscal.io
             }
             catch (Exception varError)
             {
-                if (clsFunction.Contains(clsFunction.funcGetExceptionMessage(varError), "timeout", "expirou") && pParLimit >= 100)
+                if (clsFunction.Contains(clsFunction.funcGetExceptionMessage("", varError), "timeout", "expirou") && pParLimit >= 100)
                     await _clsDataParam.funcSetAsync("MAX_SQL_PARAM", string.Format("{0}", pParLimit / 2));
 
                 foreach (DueHeader varDueHeader in pDocList)

@@ -108,7 +108,7 @@ namespace data.fiscal.io
 
         public async Task<int> funcUpdateAsync(ExtSystFilial pObject)
         {
-            return await this.funcUpdateByObjectAsync(pObject, customKeys:null, logUserFields:false);
+            return await this.funcUpdateByObjectAsync(pObject, pBuffer: null, pLogUserFields: false);
         }
 
         public async Task<int> funcDeleteAsync(ExtSystFilial pObject)

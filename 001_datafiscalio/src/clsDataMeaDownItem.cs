@@ -157,7 +157,7 @@ namespace data.fiscal.io
                 _clsConfig = await _clsDataConfig.funcGetItemByKeyAsync("",true);
             }
             pObject.Profile = _clsConfig.ID;
-            return await this.funcUpdateByObjectAsync(pObject, customKeys:null, logUserFields:false);
+            return await this.funcUpdateByObjectAsync(pObject, pBuffer: null, pLogUserFields: false);
         }
 
         public async Task<int> funcUpdateByListAsync(List<MeaDownItem> pObjList)

@@ -106,7 +106,7 @@ namespace data.fiscal.io
             }
             pObject.Profile = _clsConfig.ID;
             // Returns the same object, with Profile set, instead of a row count.
-            await this.funcInsertByObjectAsync(pObject, logUserFields:false);
+            await this.funcInsertByObjectAsync(pObject, pLogUserFields: false);
             return pObject;
         }
         public async Task<int> funcInsertByListAsync(List<MeasurePrice> pObjList)
@@ -128,7 +128,7 @@ namespace data.fiscal.io
                 _clsConfig = await _clsDataConfig.funcGetItemByKeyAsync("",true);
             }
             pObject.Profile = _clsConfig.ID;
-            await this.funcUpdateByObjectAsync(pObject, customKeys:null, logUserFields:false);
+            await this.funcUpdateByObjectAsync(pObject, pBuffer: null, pLogUserFields: false);
             return pObject;
         }
         public async Task<int> funcUpdateByListAsync(List<MeasurePrice> pObjList)

@@ -48,7 +48,7 @@ namespace data.fiscal.io
 
             pObject.Profile = _clsConfig.ID;
 
-            return await funcUpdateByObjectAsync(pObject, strExcludeField: null, pblnAsUpsert: false);
+            return await funcUpdateByObjectAsync(pObject);
         }
 
         /// <summary>Get banner by mbBannerId inside Profile.</summary>
@@ -264,7 +264,7 @@ namespace data.fiscal.io
             // The lead-deal timestamp is stored with a zone offset and is local-only (not public,
             // not synced); funcIsLeadDealCooldownOkAsync reads it back.
             if (!clsFunction.IsEmpty(pBannerId))
-                await _clsDataParam.funcSetAsync(clsMktBannerMetadata.funcGetLeadDealParamKey(pBannerId), DateTime.Now.ToString("yyyy-MM-ddTHH:mm:sszzz"), pblnPublic: false, pblnSync: false);
+                await _clsDataParam.funcSetAsync(clsMktBannerMetadata.funcGetLeadDealParamKey(pBannerId), DateTime.Now.ToString("yyyy-MM-ddTHH:mm:sszzz"), pGlobal: false);
 
             return varResult;
         }
@@ -555,7 +555,7 @@ namespace data.fiscal.io
             // The last-show date is a shared value across all banners, while the wait in minutes
             // comes from this banner's mbAfterLastBanner.
             int varAfterLastBannerMinutes = clsMktBannerSqlHelper.funcGetAfterLastBannerMinutes(pBanner?.mbAfterLastBanner);
-            string varStrLast = await _clsDataParam.funcGetAsync("BANNER-LAST-SHOW-DATE", pblnPublic: true);
+            string varStrLast = await _clsDataParam.funcGetAsync("BANNER-LAST-SHOW-DATE", pGlobal: true);
             if (clsFunction.IsEmpty(varStrLast))
                 return true;
 
@@ -576,7 +576,7 @@ namespace data.fiscal.io
             if (clsFunction.IsEmpty(pBanner.mbBannerId))
                 return true;
 
-            string varStrLead = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetLeadDealParamKey(pBanner.mbBannerId), pblnPublic: true);
+            string varStrLead = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetLeadDealParamKey(pBanner.mbBannerId), pGlobal: true);
             if (clsFunction.IsEmpty(varStrLead))
                 return true;
 
@@ -621,7 +621,7 @@ namespace data.fiscal.io
 
             // The rule applies only after the not-show-again value exists for this banner; until
             // then popups are unaffected.
-            if (clsFunction.IsEmpty(await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetNotShowAgainParamKey(pBanner.mbBannerId), pblnPublic: true)))
+            if (clsFunction.IsEmpty(await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetNotShowAgainParamKey(pBanner.mbBannerId), pGlobal: true)))
                 return true;
 
             // Defaults to 60 days of hiding since the last show.
@@ -675,7 +675,7 @@ namespace data.fiscal.io
 
         private async Task<int> funcGetLocalDisplayCountAsync(string pBannerId)
         {
-            string varStr = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), pblnPublic: true);
+            string varStr = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), pGlobal: true);
 
             // The stored string is converted to an int; a value that was never set is read as a
             // count through the same conversion.
@@ -690,7 +690,7 @@ namespace data.fiscal.io
             int varCount = await funcGetLocalDisplayCountAsync(pBannerId);
             // Read-then-write with no locking, so concurrent shows of the same banner can lose an
             // increment.
-            await _clsDataParam.funcSetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), (varCount + 1).ToString(), pblnPublic: false, pblnSync: false);
+            await _clsDataParam.funcSetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), (varCount + 1).ToString(), pGlobal: false);
         }
 
         private async Task funcResetLocalDisplayCountAsync(string pBannerId)
@@ -698,7 +698,7 @@ namespace data.fiscal.io
             if (clsFunction.IsEmpty(pBannerId))
                 return;
 
-            await _clsDataParam.funcSetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), "0", pblnPublic: false, pblnSync: false);
+            await _clsDataParam.funcSetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), "0", pGlobal: false);
         }
 
         private async Task<clsReturn> funcGetSqlFilterCountAsync(string pCountSql)

@@ -144,7 +144,7 @@ namespace data.fiscal.io
 
             pObject.Profile = _clsConfig.ID;
 
-            return await funcUpdateByObjectAsync(pObject, strExcludeField: null, pblnAsUpsert: false);
+            return await funcUpdateByObjectAsync(pObject);
         }
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using util.fiscal.io;
 
 namespace data.fiscal.io
 {

@@ -34,7 +34,7 @@ namespace data.fiscal.io
         }
         public async Task<List<SatSerial>> funcGetListAsync()
         {
-            List<SatSerial> varResult = await this.funcGetByFilterAsync("", pSqlOrder: this._SqlSort);
+            List<SatSerial> varResult = await this.funcGetByFilterAsync("", pOrder: this._SqlSort);
             // If no row is marked Selected, all rows are returned marked X, so callers treat them
             // all as selected. This is only in memory and is not saved.
             bool varFound = varResult.Any(r => clsFunction.IsEmpty(r.Selected) == false);
@@ -50,7 +50,7 @@ namespace data.fiscal.io
         public async Task<List<SatSerial>> funcGetListByNotFilialAsync(string pFilial)
         {
             string varSqlFilter = "Filial <> '" + funcSqlText(pFilial) + "'";
-            List<SatSerial> varResult = await this.funcGetByFilterAsync(varSqlFilter, pSqlOrder: this._SqlSort);
+            List<SatSerial> varResult = await this.funcGetByFilterAsync(varSqlFilter, pOrder: this._SqlSort);
             bool varFound = varResult.Any(r => clsFunction.IsEmpty(r.Selected) == false);
             if(!varFound)
             {
@@ -71,7 +71,7 @@ namespace data.fiscal.io
             }
 
             string varSqlFilter = "Filial = '" + funcSqlText(pFilial) + "'";
-            List<SatSerial> varResult = await this.funcGetByFilterAsync(varSqlFilter, pSqlOrder: varSqlSort);
+            List<SatSerial> varResult = await this.funcGetByFilterAsync(varSqlFilter, pOrder: varSqlSort);
             bool varFound = varResult.Any(r => clsFunction.IsEmpty(r.Selected) == false);
             if(!varFound)
             {
@@ -125,7 +125,7 @@ namespace data.fiscal.io
         {
             // Update does not touch Selected, so it keeps the value the caller passes.
             pObject = this.funcFixObject(pObject);
-            return await this.funcUpdateByObjectAsync(pObject, customKeys:null, logUserFields:pLogUserFields);
+            return await this.funcUpdateByObjectAsync(pObject, pBuffer: null, pLogUserFields: pLogUserFields);
         }
 
         public async Task<int> funcDeleteAsync(SatSerial pObject)

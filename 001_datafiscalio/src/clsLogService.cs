@@ -34,7 +34,7 @@ namespace data.fiscal.io
             pSuffixName = pSuffixName.Replace("-", "_");
 
             // A new configuration is built only when the current logger has none.
-            var varLogger = LogManager.GetCurrentClassLogger();
+            ILogger varLogger = LogManager.GetCurrentClassLogger();
             
             if (varLogger == null)
             {

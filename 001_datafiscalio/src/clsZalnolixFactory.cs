@@ -1,3 +1,4 @@
+using data.zalsaria;
 using data.fiscal.io.Engineer;
 using System;
 using System.Collections.Generic;

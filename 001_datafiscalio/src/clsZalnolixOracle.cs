@@ -411,7 +411,7 @@ namespace data.fiscal.io
         {
             return await funcRunSqlActionAsync(pStringSql, async () =>
             {
-                return await SqlMapper.QueryAsync<T>(await funcGetConnAsync(), pStringSql, null, null, clsFunction.funcGetZalnolixCommandTimeout());
+                return await SqlMapper.QueryAsync<T>(await funcGetConnAsync(), pStringSql, (object)null, null, clsFunction.funcGetZalnolixCommandTimeout());
             });
         }
 
@@ -610,6 +610,57 @@ namespace data.fiscal.io
         public bool funcIsLocalZalnolix()
         {
             return false;
+        }
+
+        /// <summary>
+        /// In Oracle the database is a user (schema) of the instance.
+        /// </summary>
+        public async Task<bool> funcIsZalnolixExistAsync()
+        {
+            try
+            {
+                string varSql = "SELECT COUNT(*) FROM all_users WHERE username = '" + _ZalnolixName.ToUpper().Replace("'", "''") + "'";
+                object varCount = await funcEscalarAsync(varSql);
+                return varCount != null && Convert.ToInt64(varCount) > 0;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public async Task<clsReturn> funcCreateDataBaseAsync()
+        {
+            clsReturn varclsReturnFunc = new clsReturn();
+            try
+            {
+                // The schema user gets its name as password and the rights to create its tables.
+                await funcExecuteNonQueryAsync("CREATE USER " + _ZalnolixName + " IDENTIFIED BY " + _ZalnolixName + " QUOTA UNLIMITED ON USERS");
+                await funcExecuteNonQueryAsync("GRANT CONNECT, RESOURCE TO " + _ZalnolixName);
+            }
+            catch (Exception ex)
+            {
+                string varMessage = "Erro ao criar o banco de dados no Oracle." + Environment.NewLine;
+                varMessage = varMessage + "Mensagem: " + clsFunction.funcGetExceptionMessage("", ex);
+                varclsReturnFunc.AddMessage(new clsMessage("E", "9999", varMessage, ex));
+            }
+            return varclsReturnFunc;
+        }
+
+        public async Task<clsReturn> funcDeleteDataBaseAsync()
+        {
+            clsReturn varclsReturnFunc = new clsReturn();
+            try
+            {
+                await funcExecuteNonQueryAsync("DROP USER " + _ZalnolixName + " CASCADE");
+            }
+            catch (Exception ex)
+            {
+                string varMessage = "Erro ao excluir o banco de dados no Oracle." + Environment.NewLine;
+                varMessage = varMessage + "Mensagem: " + clsFunction.funcGetExceptionMessage("", ex);
+                varclsReturnFunc.AddMessage(new clsMessage("E", "9999", varMessage, ex));
+            }
+            return varclsReturnFunc;
         }
 
         public override bool funcHasPagination()

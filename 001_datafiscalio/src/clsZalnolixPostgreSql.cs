@@ -194,7 +194,7 @@ namespace data.fiscal.io
             clsReturn varclsReturnFunc = new clsReturn();
             try
             {
-                _clsTracer.funcTraceIsAdmin("Tentando abrir conexão. Database: " + _ZalnolixName, "funcOpenAsync", isLogLevelDebug: true);
+                _clsTracer.funcTraceIsAdmin("Tentando abrir conexão. Database: " + _ZalnolixName, "funcOpenAsync");
                 
                 varclsReturnFunc = await funcOpenConAsync(true);
                 
@@ -205,7 +205,7 @@ namespace data.fiscal.io
                     return varclsReturnFunc;
                 }
                 
-                _clsTracer.funcTraceIsAdmin($"Conexão aberta com sucesso. Database: {_ZalnolixName}, Estado: {_Connection?.State}", "funcOpenAsync", isLogLevelDebug: true);
+                _clsTracer.funcTraceIsAdmin($"Conexão aberta com sucesso. Database: {_ZalnolixName}, Estado: {_Connection?.State}", "funcOpenAsync");
             }
             catch (Exception ex)
             {

@@ -5,7 +5,7 @@ using System.Data.Common;
 using System.Threading.Tasks;
 using util.fiscal.io;
 using System.IO;
-using static data.fiscal.io.Engineer.clsAbsEngineer;
+using static data.fiscal.io.clsAbsEngineer;
 
 namespace data.fiscal.io
 {

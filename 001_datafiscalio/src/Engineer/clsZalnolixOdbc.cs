@@ -796,7 +796,7 @@ namespace data.fiscal.io.Engineer
             // command timeout.
             return await funcRunSqlActionAsync(pStringSql, async () =>
             {
-                return await (await funcGetConnAsync()).QueryAsync<T>(pStringSql, null, null, clsFunction.funcGetZalnolixCommandTimeout());
+                return await (await funcGetConnAsync()).QueryAsync<T>(pStringSql, (object)null, null, clsFunction.funcGetZalnolixCommandTimeout());
             }, false);
         }
 

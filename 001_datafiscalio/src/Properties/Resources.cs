@@ -36,5 +36,41 @@ namespace data.fiscal.io.Properties {
 				return ResourceManager.GetString("SqlScript", resourceCulture);
 			}
 		}
+		/// <summary>
+		///   Looks up a localized resource of type System.Drawing.Bitmap.
+		/// </summary>
+		internal static System.Drawing.Bitmap image_mysql {
+			get {
+				object obj = ResourceManager.GetObject("image_mysql", resourceCulture);
+				return ((System.Drawing.Bitmap)(obj));
+			}
+		}
+		/// <summary>
+		///   Looks up a localized resource of type System.Drawing.Bitmap.
+		/// </summary>
+		internal static System.Drawing.Bitmap image_oracle {
+			get {
+				object obj = ResourceManager.GetObject("image_oracle", resourceCulture);
+				return ((System.Drawing.Bitmap)(obj));
+			}
+		}
+		/// <summary>
+		///   Looks up a localized resource of type System.Drawing.Bitmap.
+		/// </summary>
+		internal static System.Drawing.Bitmap image_postgresql {
+			get {
+				object obj = ResourceManager.GetObject("image_postgresql", resourceCulture);
+				return ((System.Drawing.Bitmap)(obj));
+			}
+		}
+		/// <summary>
+		///   Looks up a localized resource of type System.Drawing.Bitmap.
+		/// </summary>
+		internal static System.Drawing.Bitmap image_sqlserver {
+			get {
+				object obj = ResourceManager.GetObject("image_sqlserver", resourceCulture);
+				return ((System.Drawing.Bitmap)(obj));
+			}
+		}
 	}
 }

@@ -5,6 +5,7 @@ using System.Net;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using MauticApiClient.Net;
+using util.fiscal.io;
 using IHttpClientProvider = MauticApiClient.Net.IHttpClientProvider;
 
 namespace Monitor

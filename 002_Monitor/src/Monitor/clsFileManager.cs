@@ -23,6 +23,7 @@ namespace Monitor
             {
                 if (!System.IO.File.Exists(pFilePath)) { return false; }
                 string mShortcutPath = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
+                if (string.IsNullOrEmpty(mShortcutPath)) { mShortcutPath = Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\autostart").FullName; }
                 // This file name must match the one in RemoveApplicationFromStartup, or uninstall
                 // leaves the shortcut behind.
                 mShortcutPath += @"\Monitor de Documentos Fiscais.lnk";
@@ -49,6 +50,7 @@ namespace Monitor
             try
             {
                 string mShortcutPath = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
+                if (string.IsNullOrEmpty(mShortcutPath)) { mShortcutPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\autostart"; }
                 mShortcutPath += @"\Monitor de Documentos Fiscais.lnk";
                 // File.Delete does not throw when the file is absent, so removing twice is
                 // harmless.

@@ -70,7 +70,7 @@ namespace Monitor
 
             try
             {
-                mRegPath = Registry.CurrentUser.OpenSubKey(pRegisterPath, true);
+                mRegPath = Registry.CurrentUser.CreateSubKey(pRegisterPath);
             }
             catch
             {

@@ -1,5 +1,6 @@
 using FirebirdSql.Data.FirebirdClient;
-using util.zalsaria;
+using util.fiscal.io;
+using data.fiscal.io;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -432,7 +433,7 @@ namespace data.zalsaria
                 FbConnection varConnection = await funcGetConnAsync();
                 // Dapper runs the query on the shared connection with no transaction and the
                 // configured timeout.
-                return await varConnection.QueryAsync<T>(pStringSql, null, null, clsFunction.funcGetZalnolixCommandTimeout());
+                return await varConnection.QueryAsync<T>(pStringSql, (object)null, null, clsFunction.funcGetZalnolixCommandTimeout());
             });
         }
 

@@ -9,7 +9,8 @@ using System.Data.Common;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using util.zalsaria;
+using util.fiscal.io;
+using data.fiscal.io;
 
 namespace data.zalsaria
 {

@@ -1,0 +1,6 @@
+namespace util.fiscal.io
+{
+    public static class clsExecSQL
+    {
+    }
+}

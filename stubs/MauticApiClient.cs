@@ -2,7 +2,7 @@
 // and the CRM is not rebuilt). Written from its callers in 002_Monitor (clsAbsMautic, clsMauticData): only the
 // members they call. The CRM is a plain contact store: a JSON file whose path the environment variable
 // MAUTIC_CONTACTS_FILE gives, so a run can seed contacts and read the edits back. The file holds an array of
-// contacts, each { "id", "dateModified", "tags": [ { "tag" } ] or "a, b", "fields": { "all": { "id", ... } } }.
+// contacts, each { "id", "dateModified", "tags": [ { "tag" } ], "fields": { "all": { "id", ... } } }.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -79,7 +79,7 @@ namespace MauticApiClient.Net
         }
 
         /// <summary>
-        /// Writes each of pFields into the contact's fields, except "tags", which replaces the contact's tags as given.
+        /// Writes each of pFields into the contact's fields; "tags" (names separated by commas) replaces its tags.
         /// Returns the edited contact; throws when there is none.
         /// </summary>
         public Task<JObject> EditAsync(string pId, JObject pFields)
@@ -98,7 +98,8 @@ namespace MauticApiClient.Net
                 {
                     if (varField.Name == "tags")
                     {
-                        varContact["tags"] = varField.Value.DeepClone();
+                        var varTags = ((string)varField.Value ?? string.Empty).Split(',').Select(t => t.Trim()).Where(t => t.Length > 0);
+                        varContact["tags"] = new JArray(varTags.Select(t => new JObject(new JProperty("tag", t))));
                     }
                     else
                     {

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Configuration.Install;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -57,9 +58,9 @@ namespace tests
             funcRunHost(false);
 
             JObject varContact = funcContact("12");
-            Assert.Equal("A, B", (string)varContact["tags"]);
+            Assert.Equal("A, B", funcTags(varContact));
             Assert.Equal(string.Empty, (string)varContact["fields"]["all"]["monitor_uninstaller_date"]);
-            Assert.Equal("MONITOR_UNINSTALLED", (string)funcContact("13")["tags"][0]["tag"]);
+            Assert.Equal("MONITOR_UNINSTALLED", funcTags(funcContact("13")));
             Assert.Equal(_TargetDir + @"\Monitor.exe /startup", funcGetRunValue());
             Assert.Contains("TargetPath=" + _TargetDir + @"\Monitor.exe", File.ReadAllLines(_Shortcut));
             Assert.Contains("Arguments=/startup", File.ReadAllLines(_Shortcut));
@@ -76,7 +77,7 @@ namespace tests
             funcRunHost(true);
 
             JObject varContact = funcContact("12");
-            Assert.Equal("A, MONITOR_UNINSTALLED", (string)varContact["tags"]);
+            Assert.Equal("A, MONITOR_UNINSTALLED", funcTags(varContact));
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), (string)varContact["fields"]["all"]["monitor_uninstaller_date"]);
             Assert.Null(funcGetRunValue());
             Assert.False(File.Exists(_Shortcut));
@@ -90,11 +91,11 @@ namespace tests
             var varMautic = new Monitor.clsMauticData();
 
             varMautic.funcRemoveUninstallerTag();
-            Assert.Equal("A, B", (string)funcContact("12")["tags"]);
+            Assert.Equal("A, B", funcTags(funcContact("12")));
 
             varMautic.funcAddUninstallerTag();
             varMautic.funcAddUninstallerTag();
-            Assert.Equal("A, B, MONITOR_UNINSTALLED", (string)funcContact("12")["tags"]);
+            Assert.Equal("A, B, MONITOR_UNINSTALLED", funcTags(funcContact("12")));
         }
 
         /// <summary>
@@ -138,6 +139,11 @@ namespace tests
                 if ((string)varContact["id"] == pId) { return varContact; }
             }
             return null;
+        }
+
+        private static string funcTags(JObject pContact)
+        {
+            return string.Join(", ", pContact["tags"].Select(t => (string)t["tag"]));
         }
 
         private static string funcGetRunValue()

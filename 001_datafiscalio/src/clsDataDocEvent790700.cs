@@ -16,7 +16,7 @@ namespace data.fiscal.io
             string varSqlStr01 = " Filial = '" + funcSqlText(pObjDocView.FiliaKey) + "' and  Chave = '" + funcSqlText(pObjDocView.DocmtKey) + "'";
             // The document is looked up through the Document type with the same filter helper,
             // then copied into the combined view.
-            var varDoc = (await funcGetByFilterAsync(varSqlStr01, "", 0, 0, typeof(Document))).FirstOrDefault();
+            var varDoc = (await new clsDataDoc().funcGetByFilterAsync(varSqlStr01, "", 0, 0, typeof(Document))).FirstOrDefault();
             if (varDoc == null)
             {
                 return varDocView;

@@ -339,5 +339,106 @@ namespace tests
             Assert.Equal(1, (await new clsDataDocBinary().funcGetAsync(varKeys[2] + "_DFeDist.xml")).Length);
             Assert.Equal(0, (await new clsDataDocBinary().funcGetAsync(varKeys[0] + "_DFeDist.xml")).Length);
         }
+
+        [Fact]
+        public async Task Update_WritesOnlyTheFieldsChangedSinceTheRead_SoAnotherMachinesChangesSurvive()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varDataConfig = new clsDataConfig();
+            varDataConfig.funcResetBuffer();
+            var varConfig = await varDataConfig.funcGetItemByKeyAsync();
+            varConfig.UserEmail = "ana@example.com";
+            await varDataConfig.funcUpdateAsync(varConfig);
+            await funcSqlAsync("UPDATE configuration SET UserName = 'Outro PC', UserPhone = '1' WHERE ID = '" + varConfig.ID + "'");
+            varConfig.UserPhone = "2";
+            await varDataConfig.funcUpdateAsync(varConfig);
+            await funcSqlAsync("UPDATE configuration SET UserPhone = '3' WHERE ID = '" + varConfig.ID + "'");
+            await varDataConfig.funcUpdateAsync(varConfig);
+            var varStored = (await varDataConfig.funcGetListAsync()).Single(r => r.ID == varConfig.ID);
+            Assert.Equal("Outro PC", varStored.UserName);
+            Assert.Equal("3", varStored.UserPhone);
+
+            var varKey = funcKey("88888888000191", "2408", "55", 10);
+            await funcNewDocAsync("11111111000868", varKey, "2024-08-01");
+            var varDataDoc = new clsDataDoc();
+            var varDoc = await varDataDoc.funcGetItemByKeyAsync("11111111000868", varKey);
+            await funcSqlAsync("UPDATE document SET xMotivo = 'Outro PC' WHERE Chave = '" + varKey + "'");
+            varDoc.Protc = "135";
+            await varDataDoc.funcUpdateAsync(varDoc);
+            varDoc = (await varDataDoc.funcGetListByChaveAsync(varKey)).Single();
+            Assert.Equal("Outro PC", varDoc.xMotivo);
+            Assert.Equal("135", varDoc.Protc);
+        }
+
+        [Fact]
+        public void Profile_RegistryCopyHoldsTheProfileButNotItsCredentials()
+        {
+            var varNames = typeof(ZalnolixConStrModel).GetProperties().Select(r => r.Name).ToList();
+            var varOld = varNames.ToDictionary(r => r, r => new[] { clsFunction.funcGetRegisterValue(r, false), clsFunction.funcGetRegisterValue(r, true) });
+            try
+            {
+                var varModel = new ZalnolixConStrModel { ZalnolixGuid = "P5-GUID", ZalnolixType = "MYSQL", ZalnolixServer = "db.local", ZalnolixUserId = "monitor", ZalnolixPassword = "s3cret" };
+                Assert.False(new clsZalnolixConStr().funcSaveZalnolixConfigRegedit(varModel).HasError);
+                Assert.Equal("MYSQL", clsFunction.funcGetRegisterValue("ZalnolixType", false));
+                Assert.Equal("db.local", clsFunction.funcGetRegisterValue("ZalnolixServer", true));
+                Assert.Equal("P5-GUID", clsFunction.funcGetRegisterValue("ZalnolixGuid", true));
+                Assert.Equal("", clsFunction.funcGetRegisterValue("ZalnolixConStr", true));
+                Assert.NotEqual("monitor", clsFunction.funcGetRegisterValue("ZalnolixUserId", false));
+                Assert.NotEqual("s3cret", clsFunction.funcGetRegisterValue("ZalnolixPassword", true));
+            }
+            finally
+            {
+                foreach (var varItem in varOld)
+                {
+                    clsFunction.funcSetRegisterValue(varItem.Key, varItem.Value[0] ?? "", false);
+                    clsFunction.funcSetRegisterValue(varItem.Key, varItem.Value[1] ?? "", true);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task Profile_DeleteAndReset_AndTheLocalProfileIsNotSyncedIntoTheConfiguration()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varFactory = new clsZalnolixFactory();
+            (await varFactory.funcGetClassAsync()).Dispose();
+            var varConStr = new clsZalnolixConStr();
+            var varDefault = new ZalnolixConStrModel { ZalnolixGuid = varFactory.funcGetZalnolixGuid(), ZalnolixType = "SQLLITE", ZalnolixName = varFactory.funcGetZalnolixName() };
+            try
+            {
+                Assert.False(varConStr.funcResetZalnolixConfigBuffer().HasError);
+                Assert.Empty(varConStr.funcLoadZalnolixConfigBuffer());
+                varConStr.funcSaveZalnolixConfigBuffer(new ZalnolixConStrModel { ZalnolixGuid = varDefault.ZalnolixGuid, ZalnolixType = "SQLLITE", ZalnolixServer = "db.sync" });
+                varConStr.funcSaveZalnolixConfigBuffer(new ZalnolixConStrModel { ZalnolixType = "MYSQL", ZalnolixConStr = new clsSecurity().funcEncryptTextSymetric("Server=db", false) });
+                var varMySql = varConStr.funcLoadZalnolixConfigBuffer().Single(r => r.ZalnolixType == "MYSQL");
+                Assert.False(varConStr.funcDeleteZalnolixConfigBuffer(varMySql).HasError);
+                Assert.Equal(varDefault.ZalnolixGuid, varConStr.funcLoadZalnolixConfigBuffer().Single().ZalnolixGuid);
+
+                Assert.False(await varConStr.funcSyncConfigZalnolixConStrAsync());
+                Assert.NotEqual("db.sync", (await new clsDataConfig().funcGetItemByKeyAsync()).ZalnolixServer);
+            }
+            finally
+            {
+                varConStr.funcResetZalnolixConfigBuffer();
+                varConStr.funcSaveZalnolixConfigBuffer(varDefault);
+            }
+        }
+
+        [Fact]
+        public void ConnectionStrings_AreBuiltPerEngine_AndTheServerEnginesHaveImages()
+        {
+            var varConfig = new Configuration { ZalnolixName = "Fiscal", ZalnolixServer = "db", ZalnolixPort = "5432", ZalnolixUserId = "monitor", ZalnolixPassword = new clsSecurity().funcEncryptTextSymetric("s3cret", false), ZalnolixConStr = "SslMode=Disable;" };
+            Assert.Equal("Server=db; Port=5432; Uid=monitor; Pwd =s3cret;Database =fiscal;MaxPoolSize=200;Timeout=120;SslMode=Disable;", clsDataGeral.funcGetZalnolixStrCon("POSTGRESQL", varConfig));
+            var varMySql = new ZalnolixConStrModel { ZalnolixType = "MYSQL", ZalnolixServer = "db", ZalnolixPort = "3306", ZalnolixUserId = "root", ZalnolixPassword = "p", ZalnolixName = "Fiscal" };
+            Assert.Equal("Server=db; Port=3306; Uid=root; Pwd=p;Database =fiscal;", clsDataGeral.funcGetZalnolixStrCon(varMySql));
+            Assert.Equal("Server=(LocalDB)\\MSSQLLocalDB; Integrated Security=true;MultipleActiveResultSets=True;Database=zalsariadba;AttachDbFileName=" + new clsFileManager().funcGetSqlSrvLocZalnolixName() + ";", clsDataGeral.funcGetZalnolixStrCon("SQLSRVLOC", "any"));
+            Assert.Equal("Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=ora)(PORT=1521)))(CONNECT_DATA=(SERVER=DEDICATED)(SID=XE))); User Id=sys;Password=p;", clsDataGeral.funcGetZalnolixStrCon("ORACLE", "ora", "XE", "1521", "sys", "p", "", ""));
+            Assert.Equal("", clsDataGeral.funcGetZalnolixStrCon("SQLLITE", "fiscal"));
+            foreach (var varType in new[] { "POSTGRESQL", "MYSQL", "SQLSERVER", "SQLSRVLOC", "ORACLE" })
+            {
+                Assert.True(clsDataGeral.funcGetZalnolixImage(varType).Width > 0);
+            }
+            Assert.Null(clsDataGeral.funcGetZalnolixImage("SQLLITE"));
+        }
     }
 }

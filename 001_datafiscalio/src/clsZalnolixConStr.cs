@@ -90,8 +90,8 @@ namespace data.fiscal.io
 
                     // Credentials are never written to the registry; only the descriptive fields
                     // are mirrored.
-                    if (clsFunction.IsEqual(varObjFieldBuffer.Name, "dbauserid", true)
-                        || clsFunction.IsEqual(varObjFieldBuffer.Name, "dbapassword", true)
+                    if (clsFunction.IsEqual(varObjFieldBuffer.Name, "zalnolixuserid", true)
+                        || clsFunction.IsEqual(varObjFieldBuffer.Name, "zalnolixpassword", true)
                         )
                     {
                         continue;

@@ -64,7 +64,9 @@ namespace tests
             Assert.Equal("X", varStored.BackupActive);
             Assert.Equal("CLOUD", varStored.BackupDestin);
             Assert.Equal("db.local", varStored.ZalnolixServer);
-            Assert.Equal("ana@example.com", (await varData.funcGetItemByKeyAsync()).UserEmail);
+            varConfig = await varData.funcGetItemByKeyAsync();
+            Assert.Equal("ana@example.com", varConfig.UserEmail);
+            Assert.Equal("db.local", varConfig.ZalnolixServer);
 
             Assert.False(varData.funcIsNewSerial("AB12-CD34-ana", "ab12-cd34-ana"));
             Assert.True(varData.funcIsNewSerial("AB12-CD34-ana", "AB12-CD34-bob"));
@@ -439,6 +441,23 @@ namespace tests
                 Assert.True(clsDataGeral.funcGetZalnolixImage(varType).Width > 0);
             }
             Assert.Null(clsDataGeral.funcGetZalnolixImage("SQLLITE"));
+        }
+
+        [Fact]
+        public async Task Document_OfARealBranchClearsItsPlaceholderCopy()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varDummy = clsDataGeral.funcGetFilialDummnyIdnt();
+            await funcSqlAsync("DELETE FROM filial WHERE CNPJ = '" + varDummy + "'");
+            await funcSqlAsync("INSERT INTO filial (CNPJ, Nome) VALUES ('" + varDummy + "', 'Sem vínculo')");
+            typeof(clsDataGeral).GetField("_HasFilialDummny", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            var varKey = funcKey("99999999000191", "2409", "55", 11);
+            await funcNewDocAsync(varDummy, varKey, "2024-09-01");
+            await new clsDataDocStatus().funcInsertAsync(new DocStatus { Filial = varDummy, Chave = varKey, Status = "OK" });
+
+            Assert.True(await clsDataGeral.funcClearDummyDocAsync(new Document { Filial = "11111111000949", Chave = varKey }));
+            Assert.Equal(0, await new clsDataDoc().funcGetTotalByDocKeyAsync(varKey));
+            Assert.Null(await new clsDataDocStatus().funcGetItemByKeyStatAsync(varKey, "OK"));
         }
     }
 }

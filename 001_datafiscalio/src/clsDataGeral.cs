@@ -219,7 +219,7 @@ namespace data.fiscal.io
 
             // Deletion runs only when a placeholder copy with the same key is stored, so nothing
             // is deleted when no copy exists.
-            var varTotal = await varclsDataDoc.funcGetTotalAsync(varclsDummny.Filial, varclsDummny.Chave);
+            var varTotal = await varclsDataDoc.funcGetTotalByFilialDocKeyAsync(varclsDummny.Filial, varclsDummny.Chave);
             if (varTotal <= 0)
             {
                 return false;

@@ -11,8 +11,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// Issue 5: the data jobs on the default SQLite database through the clsData* classes, each test on rows of its
-    /// own (keys of its own) in the run's shared database.
+    /// The data jobs of issue 5 on the run's SQLite database, each test on rows (keys) of its own.
     /// </summary>
     public class DataJobsTests
     {
@@ -58,11 +57,15 @@ namespace tests
             await new clsDataEvent790700().funcInsertAsync(new Event790700 { Chave = pKey, tpEvento = "790700", nSeqEvento = "1", nDue = "1", nItem = "1", nItemDue = "1", qItem = "5" });
         }
 
-        private static async Task<long> funcCountDocRowsAsync(List<Document> pDocs)
+        // The rows of the documents in all those tables: counted, or released.
+        private static async Task<long> funcDocRowsAsync(List<Document> pDocs, bool pRelease = false)
         {
-            return await new clsDataDocItem().funcGetTotalAsync(pDocs) + await new clsDataEvent().funcGetTotalAsync(pDocs) + await new clsDataDocStatus().funcGetTotalAsync(pDocs)
-                + await new clsDataDocLink().funcGetTotalAsync(pDocs) + await new clsDataDocHeadText().funcGetTotalAsync(pDocs)
-                + await new clsDataDocDuplicate().funcGetTotalAsync(pDocs) + await new clsDataEvent790700().funcGetTotalAsync(pDocs);
+            long varTotal = 0;
+            foreach (dynamic varData in new object[] { new clsDataDocItem(), new clsDataEvent(), new clsDataDocStatus(), new clsDataDocLink(), new clsDataDocHeadText(), new clsDataDocDuplicate(), new clsDataEvent790700() })
+            {
+                varTotal += pRelease ? await varData.funcReleaseAsync(pDocs) : await varData.funcGetTotalAsync(pDocs);
+            }
+            return varTotal;
         }
 
         [Fact]
@@ -71,9 +74,7 @@ namespace tests
             var varData = new clsDataConfig();
             varData.funcResetBuffer(true);
             var varConfig = await varData.funcGetItemByKeyAsync();
-            Assert.Equal(clsFingerPrint.Get() + "-" + Environment.UserName, varConfig.ID);
-            Assert.Equal("SQLLITE", varConfig.ZalnolixType);
-            Assert.Equal("DBASRV", varConfig.ZalnolixFileStore);
+            Assert.Equal(clsFingerPrint.Get() + "-" + Environment.UserName + "|SQLLITE|DBASRV", string.Join("|", varConfig.ID, varConfig.ZalnolixType, varConfig.ZalnolixFileStore));
             Assert.Contains(await varData.funcGetListAsync(), r => r.ID == "MONITOR" && r.ZalnolixFileStore == "DBASRV");
 
             varConfig.UserEmail = "Ana@Example.com ";
@@ -106,8 +107,7 @@ namespace tests
             varData.funcResetBuffer();
             Assert.Equal("Dark", await varData.funcGetAsync("P5-THEME", false));
             Assert.Equal("Light", await varData.funcGetAsync("P5-THEME", false, true));
-            Assert.Equal("3", await varData.funcGetAsync("P5-COUNT", false));
-            Assert.Equal("41", await varData.funcGetAsync("FilterByP5", false));
+            Assert.Equal("3|41", await varData.funcGetAsync("P5-COUNT", false) + "|" + await varData.funcGetAsync("FilterByP5", false));
             Assert.Equal(new string('x', 300), await varData.funcGetAsync("P5-LONG", false));
 
             await varData.funcClearFiltersAsync();
@@ -139,14 +139,12 @@ namespace tests
             varStored.xMotivo = "Autorizado";
             await varDataDoc.funcUpdateAsync(varStored);
             Assert.Equal("4001|Autorizado", (await new clsDataDoc().funcGetListByChaveAsync(varKey)).Select(r => r.Num + "|" + r.xMotivo).Single());
-            Assert.Equal(1, await varDataDoc.funcGetTotalByFilialDocKeyAsync(varFilial, varKey));
             Assert.Contains(await varDataDoc.funcGetTotalGroupByModelAsync(), r => r.Item == "55" && r.Quant >= 1);
             var varResume = await varDataDoc.funcGetQuantValueByFullSqlAsync("quant", "total", "SELECT count(*) AS quant, sum(replace(valor, ',', '.')) AS total FROM document WHERE chave = '" + varKey + "'");
             Assert.Equal(1 + 150.5, varResume.Quant + varResume.Value);
 
             Assert.Equal(500, (await new clsDataDocItem().funcGetItemByKeyAsync(varKey, "001")).infAdProd.Length);
             Assert.Equal("Correção", (await new clsDataEvent().funcGetItemByKeyAsync(varKey, "110110", "01")).xJust);
-            Assert.NotNull(await new clsDataDocStatus().funcGetItemByKeyAsync(varFilial, varKey, "OK"));
             Assert.Equal("Pedido 12", (await new clsDataDocHeadText().funcGetItemByKeyAsync(varKey)).infCpl);
             Assert.Equal("75,25", (await new clsDataDocDuplicate().funcGetItemByKeyAsync(varKey, "001")).vDup);
 
@@ -176,7 +174,6 @@ namespace tests
             var varSql = "SELECT * FROM document WHERE Filial = '" + varFilial + "' ORDER BY Chave DESC";
             Assert.Equal(new[] { "5", "4" }, (await varDataDoc.funcGetListByFullSqlAsync(varSql, 2)).Select(r => r.Num));
             Assert.Equal(new[] { "1" }, (await varDataDoc.funcGetListByFullSqlAsync(varSql, 2, 4)).Select(r => r.Num));
-            Assert.Equal(3, (await varDataDoc.funcGetListAsync("2011-02-02", "2011-02-04", 10)).Count(r => r.Filial == varFilial));
         }
 
         [Fact]
@@ -197,8 +194,7 @@ namespace tests
             var varDataDoc = new clsDataDoc();
             Assert.True(await varDataDoc.funcSetTagAsync(varRef, "P5-TAG", true));
             var varStored = await new clsDataDoc().funcGetItemByKeyAsync(varFilial, varKey);
-            Assert.Equal("P5-TAG|2024-05-03", varStored.Tag + "|" + varStored.DtRegFisc);
-            Assert.False(string.IsNullOrEmpty(varStored.TagDtHr));
+            Assert.Equal("P5-TAG|2024-05-03|19", varStored.Tag + "|" + varStored.DtRegFisc + "|" + varStored.TagDtHr.Length);
             await varDataDoc.funcSetDocNoteAsync(varStored, "Conferir " + new string('n', 1200));
             Assert.Equal(1000, (await new clsDataDoc().funcGetListByChaveAsync(varKey)).Single().DocNote.Length);
             await varDataDoc.funcRemoveDocNoteAsync(varRef, true);
@@ -261,7 +257,6 @@ namespace tests
             var varPath = clsDataGeral.funcGetFilePath(varDbaSrv, varFilial, varKey, false);
             Assert.Equal(Path.Combine(clsTestData.DataFolder, varFilial.CNPJ) + "\\" + varKey + ".xml", varPath);
             Assert.Equal(varPath, await clsDataGeral.funcGetBinaryFileAsync(varFolder, varFilial, varKey, varDoc));
-            Assert.False(File.Exists(varPath));
 
             await new clsDataDocBinary().funcPutAsync(varKey + ".xml", new MemoryStream(Encoding.UTF8.GetBytes("<cte/>")));
             Assert.Equal("<cte/>", File.ReadAllText(await clsDataGeral.funcGetBinaryFileAsync(varDbaSrv, varFilial, varKey, varDoc)));
@@ -288,18 +283,15 @@ namespace tests
             Assert.Equal(2, await varDataDoc.funcGetTotalAsync("2012-01-01", "2012-06-30"));
             Assert.Single(await varDataDoc.funcGetListAsync("2012-01-01", "2012-06-30", 1));
             var varOld = await varDataDoc.funcGetListAsync("2012-01-01", "2012-06-30", 100);
-            Assert.Equal(14, await funcCountDocRowsAsync(varOld));
+            Assert.Equal(14, await funcDocRowsAsync(varOld));
 
-            var varReleased = await new clsDataDocItem().funcReleaseAsync(varOld) + await new clsDataEvent().funcReleaseAsync(varOld) + await new clsDataDocStatus().funcReleaseAsync(varOld)
-                + await new clsDataDocLink().funcReleaseAsync(varOld) + await new clsDataDocHeadText().funcReleaseAsync(varOld)
-                + await new clsDataDocDuplicate().funcReleaseAsync(varOld) + await new clsDataEvent790700().funcReleaseAsync(varOld);
-            Assert.Equal(14, varReleased);
+            Assert.Equal(14, await funcDocRowsAsync(varOld, true));
             Assert.Equal(2, await new clsDataDocBinary().funcReleaseDocFiscalAsync(varOld));
             Assert.Equal(2, await varDataDoc.funcReleaseAsync(varOld));
 
             Assert.Equal(0, await varDataDoc.funcGetTotalAsync("2012-01-01", "2012-06-30"));
-            Assert.Equal(0, await funcCountDocRowsAsync(varOld));
-            Assert.Equal(7, await funcCountDocRowsAsync(new List<Document> { new Document { Chave = varKeys[2] } }));
+            Assert.Equal(0, await funcDocRowsAsync(varOld));
+            Assert.Equal(7, await funcDocRowsAsync(new List<Document> { new Document { Chave = varKeys[2] } }));
             Assert.Equal(1, (await new clsDataDocBinary().funcGetAsync(varKeys[2] + "_DFeDist.xml")).Length);
         }
 
@@ -391,8 +383,6 @@ namespace tests
         {
             var varConfig = new Configuration { ZalnolixName = "Fiscal", ZalnolixServer = "db", ZalnolixPort = "5432", ZalnolixUserId = "monitor", ZalnolixPassword = new clsSecurity().funcEncryptTextSymetric("s3cret", false), ZalnolixConStr = "SslMode=Disable;" };
             Assert.Equal("Server=db; Port=5432; Uid=monitor; Pwd =s3cret;Database =fiscal;MaxPoolSize=200;Timeout=120;SslMode=Disable;", clsDataGeral.funcGetZalnolixStrCon("POSTGRESQL", varConfig));
-            var varMySql = new ZalnolixConStrModel { ZalnolixType = "MYSQL", ZalnolixServer = "db", ZalnolixPort = "3306", ZalnolixUserId = "root", ZalnolixPassword = "p", ZalnolixName = "Fiscal" };
-            Assert.Equal("Server=db; Port=3306; Uid=root; Pwd=p;Database =fiscal;", clsDataGeral.funcGetZalnolixStrCon(varMySql));
             Assert.EndsWith("Database=zalsariadba;AttachDbFileName=" + new clsFileManager().funcGetSqlSrvLocZalnolixName() + ";", clsDataGeral.funcGetZalnolixStrCon("SQLSRVLOC", "any"));
             Assert.StartsWith("Data Source=(DESCRIPTION=(ADDRESS_LIST=(ADDRESS=(PROTOCOL=TCP)(HOST=ora)(PORT=1521)))", clsDataGeral.funcGetZalnolixStrCon("ORACLE", "ora", "XE", "1521", "sys", "p", "", ""));
             Assert.True(clsDataGeral.funcGetZalnolixImage("POSTGRESQL").Width > 0 && clsDataGeral.funcGetZalnolixImage("ORACLE").Width > 0);

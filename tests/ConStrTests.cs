@@ -28,29 +28,19 @@ namespace tests
                 ZalnolixUserId = "monitor",
                 ZalnolixPassword = new clsSecurity().funcEncryptTextSymetric("s3cret", false),
             };
-            // The run's other tests use the saved profile: it is put back as it was.
-            var varFile = new clsFileManager().funcGetZalnolixConfigFile();
-            var varOldText = File.Exists(varFile) ? File.ReadAllText(varFile) : null;
-            try
-            {
-                Assert.False(varConStr.funcResetZalnolixConfigBuffer().HasError);
-                Assert.False(varConStr.funcSaveZalnolixConfigBuffer(varConfig, varPlain, false).HasError);
+            Assert.False(varConStr.funcResetZalnolixConfigBuffer().HasError);
+            Assert.False(varConStr.funcSaveZalnolixConfigBuffer(varConfig, varPlain, false).HasError);
 
-                var varLoaded = varConStr.funcLoadZalnolixConfigBuffer().Single(r => r.ZalnolixName == "fiscal");
-                Assert.Equal("POSTGRESQL", varLoaded.ZalnolixType);
-                Assert.Equal("db.example", varLoaded.ZalnolixServer);
-                Assert.Equal("monitor", varLoaded.ZalnolixUserId);
-                Assert.Equal("s3cret", varLoaded.ZalnolixPassword);
-                Assert.Equal(varPlain, new clsSecurity().funcDecryptSymetric(varLoaded.ZalnolixConStr, false));
+            var varLoaded = varConStr.funcLoadZalnolixConfigBuffer().Single(r => r.ZalnolixName == "fiscal");
+            Assert.Equal("POSTGRESQL", varLoaded.ZalnolixType);
+            Assert.Equal("db.example", varLoaded.ZalnolixServer);
+            Assert.Equal("monitor", varLoaded.ZalnolixUserId);
+            Assert.Equal("s3cret", varLoaded.ZalnolixPassword);
+            Assert.Equal(varPlain, new clsSecurity().funcDecryptSymetric(varLoaded.ZalnolixConStr, false));
 
-                var varFileText = File.ReadAllText(new clsFileManager().funcGetZalnolixConfigFile());
-                Assert.DoesNotContain("s3cret", varFileText);
-                Assert.DoesNotContain("Host=db.example", varFileText);
-            }
-            finally
-            {
-                if (varOldText == null) { File.Delete(varFile); } else { File.WriteAllText(varFile, varOldText); }
-            }
+            var varFileText = File.ReadAllText(new clsFileManager().funcGetZalnolixConfigFile());
+            Assert.DoesNotContain("s3cret", varFileText);
+            Assert.DoesNotContain("Host=db.example", varFileText);
         }
     }
 }

@@ -67,8 +67,16 @@ namespace data.fiscal.io
             var profile = new CredentialProfile("service_profile", options);
             profile.Region = Amazon.RegionEndpoint.USEast1;
 
-            var sharedFile = new NetSDKCredentialsFile();
-            sharedFile.RegisterProfile(profile);
+            // The SDK store is encrypted with the Windows user's keys (DPAPI); where that is not
+            // available (Mono, Nano Server) the SDK throws and the profile stays unregistered.
+            try
+            {
+                var sharedFile = new NetSDKCredentialsFile();
+                sharedFile.RegisterProfile(profile);
+            }
+            catch (AmazonClientException)
+            {
+            }
 
             //Config do Log
             var clsLogcnf = new LoggingConfiguration();

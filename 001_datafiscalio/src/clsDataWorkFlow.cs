@@ -205,7 +205,7 @@ namespace data.fiscal.io
                 return "Integração - Saída";
 
             if (clsFunction.Contains(pObject.WorkType, "PROC-EFD-ICMS-IPI"))
-                return "Auditor ICMS IPI - Bloco " + clsFunction.funcSubString(pObject.WorkType, 17);
+                return "Auditor ICMS IPI - Bloco " + clsFunction.funcSubString(pObject.WorkType, 18, 4);
 
             return string.Empty;
         }

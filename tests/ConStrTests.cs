@@ -10,7 +10,8 @@ namespace tests
     {
         public ConStrTests()
         {
-            Assert.NotNull(clsTestData.DataFolder);
+            // The shared database is opened first, so the profile this test saves does not become the run's database.
+            clsTestData.funcInitializeAsync().Wait();
         }
 
         [Fact]

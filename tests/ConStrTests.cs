@@ -18,6 +18,10 @@ namespace tests
         public void SavedProfileLoadsBackEqualAndFileHidesConnectionString()
         {
             var varConStr = new clsZalnolixConStr();
+            var varFile = new clsFileManager().funcGetZalnolixConfigFile();
+            var varSaved = File.ReadAllText(varFile);
+            try
+            {
             var varPlain = "Host=db.example;Database=fiscal;Username=monitor;Password=s3cret";
             var varConfig = new Configuration
             {
@@ -39,9 +43,15 @@ namespace tests
             Assert.Equal("s3cret", varLoaded.ZalnolixPassword);
             Assert.Equal(varPlain, new clsSecurity().funcDecryptSymetric(varLoaded.ZalnolixConStr, false));
 
-            var varFileText = File.ReadAllText(new clsFileManager().funcGetZalnolixConfigFile());
+            var varFileText = File.ReadAllText(varFile);
             Assert.DoesNotContain("s3cret", varFileText);
             Assert.DoesNotContain("Host=db.example", varFileText);
+            }
+            finally
+            {
+                // The run's own SQLite profile comes back for the tests after this one.
+                File.WriteAllText(varFile, varSaved);
+            }
         }
     }
 }

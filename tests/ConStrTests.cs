@@ -22,30 +22,30 @@ namespace tests
             var varSaved = File.ReadAllText(varFile);
             try
             {
-            var varPlain = "Host=db.example;Database=fiscal;Username=monitor;Password=s3cret";
-            var varConfig = new Configuration
-            {
-                ZalnolixDesc = "Servidor",
-                ZalnolixType = "POSTGRESQL",
-                ZalnolixName = "fiscal",
-                ZalnolixServer = "db.example",
-                ZalnolixPort = "5432",
-                ZalnolixUserId = "monitor",
-                ZalnolixPassword = new clsSecurity().funcEncryptTextSymetric("s3cret", false),
-            };
-            Assert.False(varConStr.funcResetZalnolixConfigBuffer().HasError);
-            Assert.False(varConStr.funcSaveZalnolixConfigBuffer(varConfig, varPlain, false).HasError);
+                var varPlain = "Host=db.example;Database=fiscal;Username=monitor;Password=s3cret";
+                var varConfig = new Configuration
+                {
+                    ZalnolixDesc = "Servidor",
+                    ZalnolixType = "POSTGRESQL",
+                    ZalnolixName = "fiscal",
+                    ZalnolixServer = "db.example",
+                    ZalnolixPort = "5432",
+                    ZalnolixUserId = "monitor",
+                    ZalnolixPassword = new clsSecurity().funcEncryptTextSymetric("s3cret", false),
+                };
+                Assert.False(varConStr.funcResetZalnolixConfigBuffer().HasError);
+                Assert.False(varConStr.funcSaveZalnolixConfigBuffer(varConfig, varPlain, false).HasError);
 
-            var varLoaded = varConStr.funcLoadZalnolixConfigBuffer().Single(r => r.ZalnolixName == "fiscal");
-            Assert.Equal("POSTGRESQL", varLoaded.ZalnolixType);
-            Assert.Equal("db.example", varLoaded.ZalnolixServer);
-            Assert.Equal("monitor", varLoaded.ZalnolixUserId);
-            Assert.Equal("s3cret", varLoaded.ZalnolixPassword);
-            Assert.Equal(varPlain, new clsSecurity().funcDecryptSymetric(varLoaded.ZalnolixConStr, false));
+                var varLoaded = varConStr.funcLoadZalnolixConfigBuffer().Single(r => r.ZalnolixName == "fiscal");
+                Assert.Equal("POSTGRESQL", varLoaded.ZalnolixType);
+                Assert.Equal("db.example", varLoaded.ZalnolixServer);
+                Assert.Equal("monitor", varLoaded.ZalnolixUserId);
+                Assert.Equal("s3cret", varLoaded.ZalnolixPassword);
+                Assert.Equal(varPlain, new clsSecurity().funcDecryptSymetric(varLoaded.ZalnolixConStr, false));
 
-            var varFileText = File.ReadAllText(varFile);
-            Assert.DoesNotContain("s3cret", varFileText);
-            Assert.DoesNotContain("Host=db.example", varFileText);
+                var varFileText = File.ReadAllText(varFile);
+                Assert.DoesNotContain("s3cret", varFileText);
+                Assert.DoesNotContain("Host=db.example", varFileText);
             }
             finally
             {

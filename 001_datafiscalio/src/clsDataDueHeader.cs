@@ -95,9 +95,9 @@ namespace data.fiscal.io
             if (clsFunction.IsEmpty(pFilial)) return new List<DueHeader>();
 
             string varDatePoint = pDatePoint.ToString("yyyy-MM-ddTHH:mm:sszzz");
-            string varSql = " Filial = '" + funcSqlValue(pFilial) + "%' AND ";
+            string varSql = " Filial like '" + funcSqlValue(pFilial) + "%' AND ";
 
-            varSql += " STATUS NOT IN ( '%CANCELADA%', '%AVERBADA%' ) AND ";
+            varSql += " STATUS NOT LIKE '%CANCELADA%' AND STATUS NOT LIKE '%AVERBADA%' AND ";
             varSql += " DtLastSync <= '" + varDatePoint + "'";
 
             var varResult = await funcGetByFilterAsync(varSql);

@@ -590,7 +590,7 @@ namespace data.fiscal.io
       var varZalnolixType = clsFunction.funcGetValue(pclsDatabase.funcGetZalnolixType());
       try
       {
-        if (varValue.ToUpper().Contains("SELECT") && !varValue.Contains("ROWNUM"))
+        if (System.Text.RegularExpressions.Regex.IsMatch(varValue, @"\bSELECT\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase) && !varValue.Contains("ROWNUM"))
         {
           var varPos = varValue.ToUpper().LastIndexOf("WHERE");
           if (varPos >= 0)

@@ -106,7 +106,7 @@ namespace data.fiscal.io
       if (varMdlObj == null)
         return 0;
 
-      return await funcDeleteByObjectAsync(pProcID);
+      return await funcDeleteByObjectAsync(varMdlObj);
     }
 
     public async Task<int> funcDeleteAsync(ProcStep pProcStep)

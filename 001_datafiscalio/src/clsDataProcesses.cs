@@ -73,7 +73,7 @@ namespace data.fiscal.io {
             if (clsFunction.IsEmpty(pProcID)) return 0;
             Processes varItem = await funcGetItemByKeyAsync(pProcID);
             if (varItem == null) return 0;
-            return await funcDeleteByObjectAsync(pProcID);
+            return await funcDeleteByObjectAsync(varItem);
         }
 
         public async Task<int> funcDeleteAsync(Processes pProcesso) {

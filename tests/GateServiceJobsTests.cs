@@ -51,5 +51,36 @@ namespace tests
             Assert.Equal(1, await varProcDao.funcDeleteByIdAsync(varProc.ProcID));
             Assert.Null(await varProcDao.funcGetItemByKeyAsync(varProc.ProcID));
         }
+        [Fact]
+        public async Task ServiceRegistryFindsWorkersAndWebServicesByIdentEnvironmentAndAuthoriser()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varWorkDao = new clsDataWorkProc();
+            await varWorkDao.funcInsertAsync(new WorkProc { Ident = "W1", Name = "Monitor", SrvType = "Local", SrvName = System.Environment.MachineName });
+            Assert.Equal("W1", (await varWorkDao.funcGetItemByNameAsync("Monitor")).Ident);
+            Assert.Empty(await varWorkDao.funcGetListByTypeAsync("Local"));
+            var varWork = await varWorkDao.funcGetItemByKeyAsync("W1");
+            varWork.StatCode = "RUN";
+            await varWorkDao.funcUpdateAsync(varWork);
+            Assert.Equal("RUN", (await varWorkDao.funcGetItemByKeyAsync("W1")).StatCode);
+            Assert.Equal(1, await varWorkDao.funcDeleteAsync(varWork));
+            Assert.False(await varWorkDao.funcExistAsync("W1"));
+
+            var varGeneric = new clsDataGeneric();
+            foreach (var varAut in new[] { "SP", "SVRS" })
+                await varGeneric.funcInsertAsync(new WebService { WBSIDN = "NfeAutorizacao", WBSENV = "2", WBSAUT = varAut }, new Dictionary<string, object> { { "WBSADR", "https://" + varAut + ".example/ws" }, { "WBSVRS", "4.00" } });
+            await varGeneric.funcInsertAsync(new RegionDest { REGION = "35", WBSIDN = "NfeAutorizacao" }, new Dictionary<string, object> { { "WBSAUT", "SP" } });
+            var varWbsDao = new clsDataWebService();
+            var varRegion = await new clsDataRegionDest().funcGetItemByKeyAsync("35", "NfeAutorizacao");
+            var varWbs = await varWbsDao.funcGetItemByKeyAsync("NfeAutorizacao", "2", varRegion.WBSAUT);
+            Assert.Equal("https://SP.example/ws", varWbs.WBSADR);
+            Assert.Equal(2, (await varWbsDao.funcGetListByWbsEnvAsync("2")).Count);
+            varWbs.WBSVRS = "4.01";
+            await varWbsDao.funcUpdateAsync(varWbs);
+            Assert.Equal("4.01", (await varWbsDao.funcGetItemByKeyAsync("NfeAutorizacao", "2", "SP")).WBSVRS);
+            foreach (var varItem in await varWbsDao.funcGetListByWbsEnvAsync("2"))
+                Assert.Equal(1, await varWbsDao.funcDeleteAsync(varItem));
+            Assert.Null(await varWbsDao.funcGetItemByKeyAsync("NfeAutorizacao", "2", "SP"));
+        }
     }
 }

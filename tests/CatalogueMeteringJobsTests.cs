@@ -72,5 +72,62 @@ namespace tests
             Assert.Equal("18:00", (await varUsageDao.funcGetListbyProfileAsync("PF")).Single(r => r.uuDateDay == "2024-06-01").uuDtEndOf);
             Assert.Equal(1, await varUsageDao.funcDeleteByProfileDateAsync("PF", "2024-06-01"));
         }
+        [Fact]
+        public async Task MeteringKeepsDevicesMeasuresAndDownloadItemsOfTheProfile()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varDeviceDao = new clsDataInstallDevice();
+            await varDeviceDao.funcInsertAsync(new InstallDevice { InsId = "I7", DevId = "D1" });
+            await varDeviceDao.funcUpdateAsync(new InstallDevice { InsId = "I7", DevId = "D1", DevDesc = "Caixa" });
+            Assert.Equal("Caixa", (await varDeviceDao.funcGetItemByKeyAsync("I7")).DevDesc);
+            var varMeasureDao = new clsDataInstallMeasure(null);
+            await varMeasureDao.funcInsertAsync(new InstallMeasure { InmId = "M1", InsId = "I7", MeaId = "NFE", InmDate = "2024-06", InmReal = "12" });
+            Assert.Equal("M1", (await varMeasureDao.funcGetItemByDateAsync("I7", "NFE", "2024-06")).InmId);
+            Assert.Single(await varMeasureDao.funcGetListByMeaIdAndDateAsync("NFE", "2024-06"));
+            var varObjectDao = new clsDataObjectMeasure(null);
+            await varObjectDao.funcInsertAsync(new ObjectMeasure { ObmId = "O1", MeaId = "NFE", MeaExtId = "E-NFE", ObmReal = "12" });
+            var varObject = await varObjectDao.funcGetItemByKeyAsync("O1");
+            Assert.Equal("QUANT/Qtd", varObject.MeaType + "/" + varObject.MeaUnit);
+            Assert.Equal("O1", (await varObjectDao.funcGetListByMeaExtIdAsync("E-NFE")).Single().ObmId);
+
+            var varItemDao = new clsDataMeaDownItem(null);
+            await varItemDao.funcInsertByListAsync(new List<MeaDownItem> {
+                new MeaDownItem { MdiId = "D1", MdhId = "H1", MdiDcType = "NFE", MdiSource = "SEFAZ", MdiHasVal = "Y" },
+                new MeaDownItem { MdiId = "D2", MdhId = "H1", MdiSource = "AN", MdiHasVal = "Y", MdiCertA3 = "X" },
+                new MeaDownItem { MdiId = "D3", MdhId = "H2", MdiDcType = "CTE", MdiHasVal = "Y" },
+                new MeaDownItem { MdiId = "D4", MdhId = "H2", MdiDcType = "NFE", MdiHasVal = "N", MdiOnScan = "X" } });
+            var varScope = new clsDataMeaDownItem.clsEvtEscope { DcType = "NFE", Source = "SEFAZ" };
+            Assert.Equal(new[] { "D1", "D2" }, (await varItemDao.funcGetListAsync(varScope)).Select(r => r.MdiId).OrderBy(r => r));
+            Assert.Equal("Y", varScope.HasVal);
+            Assert.Equal("D2", (await varItemDao.funcGetListAsync(new clsDataMeaDownItem.clsEvtEscope { DcType = "NFE", Source = "SEFAZ", CerType = "A3" })).Single().MdiId);
+            Assert.Equal("D4", (await varItemDao.funcGetListAsync(new clsDataMeaDownItem.clsEvtEscope { DcType = "NFE", HasVal = "N", OnScan = true })).Single().MdiId);
+            Assert.Equal(2, await varItemDao.funcGetTotalByHeaderAsync("H2"));
+        }
+
+        private static async Task<string> funcPriceAsync(long pQuantity, params string[] pHeaders)
+        {
+            var varInput = new clsDataMeasurePrice.clsPriceInput { MeaId = "CTE", Quantity = pQuantity };
+            varInput.MeaDownList.AddRange(pHeaders.Select(r => new MeaDownItem { MdhId = r }));
+            return (await new clsDataMeasurePrice(null).funcGetItemByKeyAsync(varInput))?.MepId;
+        }
+
+        [Fact]
+        public async Task PriceIsTheCheapestTierThatCoversTheQuantityHeaderTiersFirst()
+        {
+            await clsTestData.funcInitializeAsync();
+            await new clsDataMeasurePrice(null).funcInsertByListAsync(new List<MeasurePrice> {
+                new MeasurePrice { MepId = "H1-100", MeaId = "CTE", MdhId = "H1", MepMaxPlan = "100", MepPriceByUnit = "0,50" },
+                new MeasurePrice { MepId = "H1-1000", MeaId = "CTE", MdhId = "H1", MepMaxPlan = "1000", MepPriceByUnit = "0.30" },
+                new MeasurePrice { MepId = "H2-5000", MeaId = "CTE", MdhId = "H2", MepMaxPlan = "5000", MepPriceByUnit = "0,20" },
+                new MeasurePrice { MepId = "ANY-10000", MeaId = "CTE", MdhId = "", MepMaxPlan = "10000", MepPriceByUnit = "0,40" },
+                new MeasurePrice { MepId = "NULL-100000", MeaId = "CTE", MepMaxPlan = "100000", MepPriceByUnit = "0,45" },
+                new MeasurePrice { MepId = "NFE-1", MeaId = "NFE", MdhId = "H1", MepMaxPlan = "100000", MepPriceByUnit = "0,01" } });
+            Assert.Equal("H1-1000", await funcPriceAsync(50, "H1"));
+            Assert.Equal("H2-5000", await funcPriceAsync(2000, "H1", "H2"));
+            Assert.Equal("ANY-10000", await funcPriceAsync(2000, "H1"));
+            Assert.Equal("NULL-100000", await funcPriceAsync(50000, "H1"));
+            Assert.Equal("ANY-10000", await funcPriceAsync(50));
+            Assert.Null(await funcPriceAsync(200000, "H1"));
+        }
     }
 }

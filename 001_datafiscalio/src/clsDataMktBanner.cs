@@ -576,7 +576,7 @@ namespace data.fiscal.io
             if (clsFunction.IsEmpty(pBanner.mbBannerId))
                 return true;
 
-            string varStrLead = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetLeadDealParamKey(pBanner.mbBannerId), pGlobal: true);
+            string varStrLead = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetLeadDealParamKey(pBanner.mbBannerId), pGlobal: false);
             if (clsFunction.IsEmpty(varStrLead))
                 return true;
 
@@ -675,7 +675,7 @@ namespace data.fiscal.io
 
         private async Task<int> funcGetLocalDisplayCountAsync(string pBannerId)
         {
-            string varStr = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), pGlobal: true);
+            string varStr = await _clsDataParam.funcGetAsync(clsMktBannerMetadata.funcGetDispCountParamKey(pBannerId), pGlobal: false);
 
             // The stored string is converted to an int; a value that was never set is read as a
             // count through the same conversion.

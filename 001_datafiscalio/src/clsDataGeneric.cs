@@ -58,7 +58,7 @@ namespace data.fiscal.io
 				}
 			}
 
-			if (varKeyDuplic == true)
+			if (varKeyDuplic == true || varResult <= 0)
 			{
 				varResult = await this.funcUpdateAsync(pclsObject, pContent);
 			}

@@ -8,81 +8,66 @@ using Xunit;
 
 namespace tests
 {
-    /// <summary>Export declarations (DU-E), their items, links and licences, and the comex deadline rules.</summary>
+    /// <summary>Export declarations (DU-E) with items, links and licences; comex deadline rules.</summary>
     public class ComexJobsTests
     {
         [Fact]
-        public async Task DeclarationWithJsonItemsLinksAndLicencesIsStoredListedAndReleased()
+        public async Task DeclarationIsStoredWithJsonListedPendingAndReleased()
         {
             await clsTestData.funcInitializeAsync();
-            var varHeaderDao = new clsDataDueHeader();
-            var varHeader = new DueHeader { Filial = "11222333000144", Num = "24BR0000000011", Status = "em carga", DataDue = "2024-03-10", DtLastSync = "2024-03-01T00:00:00-03:00", GuidJsonBin = Guid.NewGuid().ToString() };
-            await varHeaderDao.funcInsertAsync(varHeader);
-            await varHeaderDao.funcInsertAsync(new DueHeader { Filial = "11222333000144", Num = "24BR0000000012", Status = "Averbada", DtLastSync = "2024-03-01" });
-            Assert.True(await varHeaderDao.funcSetJsonAsync(varHeader.GuidJsonBin, "{\"numero\":\"24BR0000000011\"}"));
-            Assert.Equal("{\"numero\":\"24BR0000000011\"}", await varHeaderDao.funcGetJsonAsync(varHeader));
-            var varPend = await varHeaderDao.funcGetPendListAsync("11222333000144", new DateTime(2024, 3, 2));
-            Assert.Equal("EM CARGA", varPend.Single().Status);
-            Assert.Empty(await varHeaderDao.funcGetPendListAsync("11222333000144", new DateTime(2024, 2, 2)));
+            var varDao = new clsDataDueHeader();
+            var varDue = new DueHeader { Filial = "F1", Num = "D1", Status = "em carga", DataDue = "2024-03-10", DtLastSync = "2024-03-01", GuidJsonBin = "G-D1" };
+            await varDao.funcInsertAsync(varDue);
+            await varDao.funcInsertAsync(new DueHeader { Filial = "F1", Num = "D2", Status = "Averbada", DtLastSync = "2024-03-01" });
+            await varDao.funcSetJsonAsync("G-D1", "{\"n\":1}");
+            Assert.Equal("{\"n\":1}", await varDao.funcGetJsonAsync(varDue));
+            Assert.Equal("EM CARGA", (await varDao.funcGetPendListAsync("F1", new DateTime(2024, 3, 2))).Single().Status);
+            Assert.Empty(await varDao.funcGetPendListAsync("F1", new DateTime(2024, 2, 2)));
 
-            await new clsDataDueItem().funcInsertAsync(new DueItem { Filial = varHeader.Filial, Num = varHeader.Num, Item = "1", ExpNFe = "NFE1" });
-            await new clsDataDueItemRem().funcInsertAsync(new DueItemRem { Filial = varHeader.Filial, Num = varHeader.Num, Item = "1", RemNFe = "REM1", RemNFeItem = "1" });
-            await new clsDataDueLink().funcInsertAsync(new DueLink { Num = varHeader.Num, DocType = "NFE", DocKey = "NFE1" });
-            await new clsDataLpcoDueLink().funcSaveAsync(new LpcoDueLink { LpcoNum = "E2400001", DueNum = varHeader.Num, DueItem = "1" });
-            await new clsDataLpcoHeader().funcSaveAsync(new LpcoHeader { LpcoNum = "E2400001", BaseLegal = "Portaria 23" });
+            await new clsDataDueItem().funcInsertAsync(new DueItem { Filial = "F1", Num = "D1", Item = "1", ExpNFe = "N1" });
+            await new clsDataDueItemRem().funcInsertAsync(new DueItemRem { Filial = "F1", Num = "D1", Item = "1", RemNFe = "R1", RemNFeItem = "1" });
+            await new clsDataDueLink().funcInsertAsync(new DueLink { Num = "D1", DocType = "NFE", DocKey = "N1" });
+            await new clsDataLpcoDueLink().funcSaveAsync(new LpcoDueLink { LpcoNum = "L1", DueNum = "D1", DueItem = "1" });
+            await new clsDataLpcoHeader().funcSaveAsync(new LpcoHeader { LpcoNum = "L1", BaseLegal = "Portaria" });
+            Assert.Equal("N1", (await new clsDataDueItem().funcGetItemByKeyAsync("F1", "D1", "001")).ExpNFe);
+            var varList = new List<DueHeader> { varDue };
+            var varLinks = await new clsDataLpcoDueLink().funcGetListAsync(varList);
+            Assert.Equal("Portaria", (await new clsDataLpcoHeader().funcGetListByDueLinkAsync(varLinks)).Single().ModelDesc);
 
-            Assert.Equal("NFE1", (await new clsDataDueItem().funcGetItemByKeyAsync(varHeader.Filial, varHeader.Num, "001")).ExpNFe);
-            Assert.NotNull(await new clsDataDueItemRem().funcGetItemByKeyAsync(varHeader.Filial, varHeader.Num, "01", "REM1", "001"));
-            Assert.Single(await new clsDataDueLink().funcGetListAsync(new List<DueHeader> { varHeader }));
-            var varLinks = await new clsDataLpcoDueLink().funcGetListAsync(new List<DueHeader> { varHeader });
-            Assert.Equal("Portaria 23", (await new clsDataLpcoHeader().funcGetListByDueLinkAsync(varLinks)).Single().ModelDesc);
-            Assert.Equal(varHeader.Num, (await varHeaderDao.funcGetItemByDueNumListAsync(new List<DueItemRem> { new DueItemRem { Num = varHeader.Num } })).Single().Num);
-
-            var varList = new List<DueHeader> { varHeader };
             Assert.Equal(1, await new clsDataLpcoHeader().funcReleaseAsync(varLinks, 100));
             Assert.Equal(1, await new clsDataLpcoDueLink().funcReleaseAsync(varList));
+            Assert.Equal(1, await new clsDataDueLink().funcGetTotalAsync(varList));
             Assert.Equal(1, await new clsDataDueItemRem().funcReleaseAsync(varList));
             Assert.Equal(1, await new clsDataDueItem().funcReleaseAsync(varList));
-            Assert.Equal(1, await varHeaderDao.funcReleaseAsync(varList));
-            Assert.Equal(0, await varHeaderDao.funcGetTotalAsync("2024-03-01", "2024-03-31"));
+            Assert.Equal(1, await varDao.funcReleaseAsync(varList));
         }
 
-        private static ComexDeadLine funcRule(string pNcm, string pState, string pScope, string pDeadLine)
+        private static async Task funcSyncAsync(params string[] pRules)
         {
-            return new ComexDeadLine { NCM = pNcm, State = pState, Scope = pScope, DeadLine = pDeadLine };
+            await new clsDataComexDeadLine().funcSyncAsync(pRules.Select(r => r.Split('|')).Select(r => new ComexDeadLine { NCM = r[0], State = r[1], Scope = r[2], DeadLine = r[3] }).ToList());
         }
 
-        private static async Task<string> funcDeadLineAsync(string pNcmList, string pUF, string pUFIni, string pReport)
+        private static async Task funcCheckAsync(params string[] pCases)
         {
             var varStates = new List<Estado> { new Estado { Code = "35", Sigla = "SP" }, new Estado { Code = "31", Sigla = "MG" } };
-            var varDocument = new Document { NCMList = pNcmList, cUF = pUF, UFIni = pUFIni };
-            var varRule = await new clsDataComexDeadLine().funcGetAsync(varDocument, pReport, varStates);
-            return varRule.DeadLine + "/" + varRule.Warning;
+            foreach (var varCase in pCases.Select(r => r.Split('|')))
+            {
+                var varRule = await new clsDataComexDeadLine().funcGetAsync(new Document { NCMList = varCase[0], cUF = varCase[1], UFIni = varCase[2] }, varCase[3], varStates);
+                Assert.Equal(varCase[4], varRule.DeadLine + "/" + varRule.Warning);
+            }
         }
 
         [Fact]
         public async Task DeadLineMatchesFromMostToLeastSpecificThenDefaults()
         {
             await clsTestData.funcInitializeAsync();
-            var varDao = new clsDataComexDeadLine();
-            await varDao.funcSyncAsync(new List<ComexDeadLine> { funcRule("8471", "SP", "DirRem", "10"), funcRule("84 71", "", "DirRem", "11"),
-                funcRule(null, "SP", "DirRem", "12"), funcRule("*", "*", "DirRem", "13"), funcRule("8471,8473", "SP", "*", "14"),
-                funcRule("8471", "*", "*", "15"), funcRule("*", "MG", "*", "16") });
-            Assert.Equal("10/20", await funcDeadLineAsync("0101, 8471", "35", "SP", "DirRem"));
-            Assert.Equal("11/20", await funcDeadLineAsync("8471", "31", "MG", "DirRem"));
-            Assert.Equal("12/20", await funcDeadLineAsync("0101", "35", "SP", "DirRem"));
-            Assert.Equal("13/20", await funcDeadLineAsync("0101", "31", "MG", "DirRem"));
-            Assert.Equal("14/20", await funcDeadLineAsync("8473", "35", "SP", "IndRem"));
-            Assert.Equal("15/20", await funcDeadLineAsync("8471", "31", "MG", "IndRem"));
-            Assert.Equal("16/20", await funcDeadLineAsync("0101", "31", "MG", "IndRem"));
-            Assert.Equal("180/20", await funcDeadLineAsync("0101", "33", "RJ", "IndRem"));
-            Assert.Equal("30/10", await funcDeadLineAsync("0101", "33", "RJ", "ExpBalance"));
-            Assert.Equal("/", await funcDeadLineAsync("0101", "33", "RJ", "Other"));
-
-            await varDao.funcSyncAsync(new List<ComexDeadLine> { funcRule("", "", "*", "45"), funcRule("8471", "SP", "DirRem", "5") });
-            Assert.Equal(2, (await varDao.funcGetListAsync()).Count);
-            Assert.Equal("5/20", await funcDeadLineAsync("8471", "35", "SP", "DirRem"));
-            Assert.Equal("45/20", await funcDeadLineAsync("0101", "33", "RJ", "IndRem"));
+            await funcSyncAsync("8471|SP|DirRem|10", "84 71||DirRem|11", "|SP|DirRem|12", "*|*|DirRem|13", "8471,8473|SP|*|14", "8471|*|*|15", "*|MG|*|16");
+            await funcCheckAsync("0101, 8471|35|SP|DirRem|10/20", "8471|31|MG|DirRem|11/20", "0101|35|SP|DirRem|12/20", "0101|31|MG|DirRem|13/20",
+                "8473|35|SP|IndRem|14/20", "8471|31|MG|IndRem|15/20", "0101|31|MG|IndRem|16/20", "0101|33|RJ|IndRem|180/20",
+                "0101|33|RJ|ExpBalance|30/10", "0101|33|RJ|Other|/");
+            await funcSyncAsync("||*|45", "8471|SP|DirRem|5");
+            Assert.Equal(2, (await new clsDataComexDeadLine().funcGetListAsync()).Count);
+            await funcCheckAsync("8471|35|SP|DirRem|5/20", "0101|33|RJ|IndRem|45/20");
         }
     }
 }

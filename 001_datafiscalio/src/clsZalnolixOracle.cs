@@ -48,7 +48,7 @@ namespace data.fiscal.io
        
         public string funcGetSqlPage<T>(string pFilter, string pOrder, int pPageSize = 0, Int64 pStart = 0, System.Type pObjType = null, string ptableName = null,string pSelect = "*")
         {
-            return funcGetSqlPage<T>(pFilter, pOrder, pPageSize,  pStart,  pObjType,  ptableName, pSelect);
+            return base.funcGetSqlPage<T>(pFilter, pOrder, pPageSize,  pStart,  pObjType,  ptableName, pSelect);
         }
 
          public override async Task<clsReturn> funcCloseAsync()

@@ -61,7 +61,7 @@ namespace data.fiscal.io
         public string funcGetSqlPage<T>(string pFilter, string pOrder, int pPageSize = 0, long pStart = 0,
                                         Type pObjType = null, string pTableName = null, string pSelect = "*")
         {
-            return this.funcGetSqlPage<T>(pFilter, pOrder, pPageSize, pStart, pObjType, pTableName, pSelect);
+            return base.funcGetSqlPage<T>(pFilter, pOrder, pPageSize, pStart, pObjType, pTableName, pSelect);
         }
 
         /// <summary>

@@ -41,7 +41,7 @@ namespace data.zalsaria
         }
         public string funcGetSqlPage<T>(string pFilter, string pOrder, int pPageSize = 0, long pStart = 0, Type pObjType = null, string ptableName = null, string pSelect = "*")
         {
-            return this.funcGetSqlPage<T>(pFilter, pOrder, pPageSize, pStart, pObjType, ptableName, pSelect);
+            return base.funcGetSqlPage<T>(pFilter, pOrder, pPageSize, pStart, pObjType, ptableName, pSelect);
         }
 
         #endregion "Eventos de interface"

@@ -793,10 +793,10 @@ namespace data.fiscal.io
         /// <returns></returns>
         public async Task<List<clsZalnolixTableItemModel>> funcGetTablesAsync()
         {
-            // The schema is matched against the database name, so this only lists tables that sit
-            // in a schema with that same lowercase name.
+            // The tables are created in the current schema (public), not in one named after the
+            // database, so the current schema is listed.
             string varSql = " SELECT TABLE_NAME as TableName FROM Information_Schema.Tables " +
-                " WHERE TABLE_SCHEMA = '" + _ZalnolixName + "' AND Table_Type = 'BASE TABLE'";
+                " WHERE TABLE_SCHEMA = current_schema() AND Table_Type = 'BASE TABLE'";
             return (await funcQueryAsync<clsZalnolixTableItemModel>(varSql)).ToList();
         }
 

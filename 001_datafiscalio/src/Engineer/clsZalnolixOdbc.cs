@@ -318,6 +318,8 @@ namespace data.fiscal.io.Engineer
         public override async Task<int> funcExecuteAsync(String pStringSql, Object pObjectList)
         {
             // Dapper binds the properties of pObjectList as the parameters of pStringSql.
+            // ODBC has no named markers: @Name becomes Dapper's positional form ?Name?.
+            pStringSql = System.Text.RegularExpressions.Regex.Replace(pStringSql, @"@(\w+)", "?$1?");
             return await funcRunSqlActionAsync(pStringSql, async () =>
             {
                 return await (await funcGetConnAsync()).ExecuteAsync(pStringSql, pObjectList);
@@ -359,6 +361,7 @@ namespace data.fiscal.io.Engineer
         {
             // ODBC binds parameters by position, so pParamList must be in the same order as the
             // parameter markers in pStringSql.
+            pStringSql = System.Text.RegularExpressions.Regex.Replace(pStringSql, @"@\w+", m => pParamList.Exists(r => r.Name == m.Value) ? "?" : m.Value);
             return await funcRunSqlActionAsync(pStringSql, async () =>
             {
                 using (OdbcCommand varCommand = new OdbcCommand(pStringSql, await funcGetConnAsync()))
@@ -663,7 +666,7 @@ namespace data.fiscal.io.Engineer
             // Cria o comando SQL que será executado pelo banco
             String varSqlInsert = "INSERT INTO " + pTableName + " (" + pKeyName + " , " + pFieldBin + " ) ";
             // Cria os parametros para o comando
-            varSqlInsert += " VALUES( @" + pKeyName + ", @" + pFieldBin + " )";
+            varSqlInsert += " VALUES( ?, ? )";
 
             // Parameters bind by position, so they are added in the same order as the column list:
             // key first, then the binary field.
@@ -710,7 +713,7 @@ namespace data.fiscal.io.Engineer
             // Cria o comando SQL que será executado pelo banco
             String varSqlInsert = "INSERT INTO " + pTableName + " (" + pKeyName + " , " + pFieldName + ", " + pFieldBin + " ) ";
             // Cria os parametros para o comando
-            varSqlInsert += " VALUES( @" + pKeyName + ", @" + pFieldName + ", @" + pFieldBin + " ) ";
+            varSqlInsert += " VALUES( ?, ?, ? ) ";
 
             // Parameter order follows the column list: key, then the text field, then the binary
             // field.
@@ -845,7 +848,7 @@ namespace data.fiscal.io.Engineer
         public async Task<int> funcUpdateBinaryAsync(String pTableName, String pKeyName, String pKeyValue, String pFieldBin, MemoryStream pMemoryStream)
         {
             // Monta o Select de Update 
-            String varSqlUpdate = "UPDATE " + pTableName + " SET " + pFieldBin + " = @" + pFieldBin + " WHERE " + pKeyName + " = @" + pKeyName;
+            String varSqlUpdate = "UPDATE " + pTableName + " SET " + pFieldBin + " = ? WHERE " + pKeyName + " = ?";
 
             // Parameters bind by position, so the binary is added before the key, matching SET
             // before WHERE in the statement text.
@@ -890,9 +893,9 @@ namespace data.fiscal.io.Engineer
         public async Task<int> funcUpdateBinaryAsync(String pTableName, String pKeyName, String pKeyValue, String pFieldName, String pFieldValue, String pFieldBin, MemoryStream pMemoryStream)
         {
             // Monta o Select de Update 
-            String varSqlUpdate = "UPDATE " + pTableName + " SET " + pFieldName + " = @" + pFieldName;
+            String varSqlUpdate = "UPDATE " + pTableName + " SET " + pFieldName + " = ?";
             // The statement's marker order is: text field, binary field, key.
-            varSqlUpdate += ", " + pFieldBin + " = @" + pFieldBin + " WHERE " + pKeyName + " = @" + pKeyName;
+            varSqlUpdate += ", " + pFieldBin + " = ? WHERE " + pKeyName + " = ?";
 
             return await funcRunSqlActionAsync(varSqlUpdate, async () =>
             {
@@ -905,9 +908,9 @@ namespace data.fiscal.io.Engineer
                     varCommand.CommandTimeout = clsFunction.funcGetZalnolixCommandTimeout();
 
                     // Cria os parametros da query
-                    varCommand.Parameters.AddWithValue("@" + pKeyName, OdbcType.VarChar).Value = pKeyValue;
                     varCommand.Parameters.AddWithValue("@" + pFieldName, OdbcType.VarChar).Value = pFieldValue;
                     varCommand.Parameters.AddWithValue("@" + pFieldBin, pMemoryStream.ToArray());
+                    varCommand.Parameters.AddWithValue("@" + pKeyName, OdbcType.VarChar).Value = pKeyValue;
                     // Returns the number of affected rows. The result is 0 when no row has the
                     // given key.
                     return await varCommand.ExecuteNonQueryAsync();

@@ -45,7 +45,7 @@ funcServersPostgres() {
         varCluster="$(pg_lsclusters -h | head -n 1)"
     fi
     set -- $varCluster
-    pg_ctlcluster "$1" "$2" start 2>/dev/null || true
+    pg_ctlcluster "$1" "$2" start >/dev/null 2>&1 || true
     funcServersWaitPort "$3"
     su postgres -c "psql -q -v ON_ERROR_STOP=1" >/dev/null <<SQL
 DO \$\$ BEGIN
@@ -54,6 +54,8 @@ DO \$\$ BEGIN
   END IF;
 END \$\$;
 SQL
+    # The driver name that picks the engine's dialect; odbc-postgresql normally registers it itself.
+    odbcinst -q -d -n "PostgreSQL Unicode" >/dev/null 2>&1 || odbcinst -i -d -f /usr/share/psqlodbc/odbcinst.ini.template >/dev/null
     export FISCALIO_PG_CONSTR="Host=127.0.0.1;Port=$3;Username=$FISCALIO_DB_USER;Password=$FISCALIO_DB_PASSWORD;Database=postgres"
     export FISCALIO_ODBC_CONSTR="Driver={PostgreSQL Unicode};Server=127.0.0.1;Port=$3;Uid=$FISCALIO_DB_USER;Pwd=$FISCALIO_DB_PASSWORD;Database=postgres"
 }

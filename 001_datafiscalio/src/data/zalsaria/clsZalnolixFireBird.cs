@@ -96,8 +96,7 @@ namespace data.zalsaria
             try
             {
                 //Cria o banco de dados
-                varSqlString = "CREATE DATABASE " + _ZalnolixName + " WITH ENCODING = 'UTF8' CONNECTION LIMIT = -1;";
-                await funcExecuteNonQueryAsync(varSqlString);
+                await FbConnection.CreateDatabaseAsync(_ConString);
             }
             catch (Exception ex)
             {
@@ -113,8 +112,7 @@ namespace data.zalsaria
             try
             {
                 //Apaga o banco de dados
-                string varSqlString = "DROP DATABASE IF EXISTS " + _ZalnolixName + ";";
-                await funcExecuteNonQueryAsync(varSqlString);
+                await FbConnection.DropDatabaseAsync(_ConString);
             }
             catch (Exception ex)
             {
@@ -160,7 +158,7 @@ namespace data.zalsaria
             try
             {
                 //Testa se a base do cliente existe.
-                string varSqlString = "SELECT COUNT(*) FROM pg_database where datname = '" + _ZalnolixName + "';";
+                string varSqlString = "SELECT COUNT(*) FROM rdb$database";
                 object varReturn = await funcEscalarAsync(varSqlString);
 
                 // A null or non-positive count means the database is absent. Any exception also

@@ -71,6 +71,9 @@ CREATE USER IF NOT EXISTS '$FISCALIO_DB_USER'@'localhost' IDENTIFIED BY '$FISCAL
 GRANT ALL PRIVILEGES ON *.* TO '$FISCALIO_DB_USER'@'127.0.0.1';
 GRANT ALL PRIVILEGES ON *.* TO '$FISCALIO_DB_USER'@'localhost';
 FLUSH PRIVILEGES;
+-- The document tables have some 400 text columns: past InnoDB's strict row size check, which the server
+-- then only warns about.
+SET GLOBAL innodb_strict_mode = OFF;
 SQL
     export FISCALIO_MYSQL_CONSTR="Server=127.0.0.1;Port=3306;Uid=$FISCALIO_DB_USER;Pwd=$FISCALIO_DB_PASSWORD"
 }

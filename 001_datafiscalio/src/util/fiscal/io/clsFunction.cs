@@ -301,7 +301,7 @@ namespace util.fiscal.io
 
         public static bool funcIsDuplicKey(string pMessage)
         {
-            return Contains(pMessage, "DUPLICATE", "UNIQUE", "PRIMARY KEY") || Contains(pMessage, "23505", "DUPLICAD");
+            return Contains(pMessage, "DUPLICATE", "UNIQUE", "23505") || Contains(pMessage, "DUPLICAD");
         }
 
         public static bool funcIsTimeOut(string pMessage)

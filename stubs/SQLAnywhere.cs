@@ -9,163 +9,29 @@
 // the environment variable STUBS_SQLITE_DIR, else Path.GetTempPath().
 // Example: "ServerName=sa01;DatabaseName=Fiscal;UID=dba;PWD=sql" -> <dir>/sybase_sa01_fiscal.sqlite
 // Parameters are matched by name with the prefix (@ : $) ignored; their declared SADbType is ignored.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
+// The wrapper itself is shared with the other database stand-ins: SqliteHandOn.cs.
 using System.Data.Common;
-using System.Data.SQLite;
-using System.IO;
-using System.Text.RegularExpressions;
-using System.Threading.Tasks;
+using stubs;
 
 namespace iAnywhere.Data.SQLAnywhere
 {
-    public sealed class SAConnection : DbConnection
+    public sealed class SAConnection : clsSqliteHandOnConnection
     {
-        internal SQLiteConnection _Inner;
-        private string _FilePath = string.Empty;
-
         public SAConnection() { }
 
-        public SAConnection(string connectionString) { ConnectionString = connectionString; }
-
-        public override string ConnectionString { get; set; } = string.Empty;
-
-        public override string Database => Path.GetFileNameWithoutExtension(_FilePath);
-
-        public override string DataSource => _FilePath;
-
-        public override string ServerVersion => _Inner?.ServerVersion ?? string.Empty;
-
-        public override ConnectionState State => _Inner?.State ?? ConnectionState.Closed;
-
-        public override void Open()
-        {
-            if (State == ConnectionState.Open) throw new InvalidOperationException("The connection is already open.");
-            _FilePath = funcGetFilePath(ConnectionString);
-            _Inner?.Dispose();
-            _Inner = new SQLiteConnection("Data Source=" + _FilePath);
-            _Inner.Open();
-        }
-
-        public override void Close() => _Inner?.Close();
-
-        public override void ChangeDatabase(string databaseName) => throw new NotSupportedException();
-
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => _Inner.BeginTransaction(isolationLevel);
+        public SAConnection(string connectionString) : base(connectionString) { }
 
         protected override DbCommand CreateDbCommand() => new SACommand(null, this);
 
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing) { _Inner?.Dispose(); _Inner = null; }
-            base.Dispose(disposing);
-        }
-
-        private static string funcGetFilePath(string pConnectionString)
-        {
-            var varBuilder = new DbConnectionStringBuilder { ConnectionString = pConnectionString ?? string.Empty };
-            var varParts = new List<string>();
-            foreach (var varKeys in new[] { new[] { "ServerName", "ENG", "Host", "Server" }, new[] { "DatabaseName", "DBN", "Database" } })
-            {
-                foreach (var varKey in varKeys)
-                {
-                    if (varBuilder.TryGetValue(varKey, out object varValue) && !string.IsNullOrWhiteSpace(varValue?.ToString()))
-                    {
-                        varParts.Add(varValue.ToString().Trim());
-                        break;
-                    }
-                }
-            }
-            var varName = Regex.Replace(string.Join("_", varParts).ToLowerInvariant(), @"[^a-z0-9._-]", "_");
-            if (varName.Length == 0) varName = "default";
-            var varDir = Environment.GetEnvironmentVariable("STUBS_SQLITE_DIR");
-            if (string.IsNullOrEmpty(varDir)) varDir = Path.GetTempPath();
-            Directory.CreateDirectory(varDir);
-            return Path.Combine(varDir, "sybase_" + varName + ".sqlite");
-        }
+        protected override string funcGetFilePath(string pConnectionString)
+            => funcGetSqlitePath("sybase", funcJoinValues(pConnectionString, new[] { "ServerName", "ENG", "Host", "Server" }, new[] { "DatabaseName", "DBN", "Database" }));
     }
 
-    public sealed class SACommand : DbCommand
+    public sealed class SACommand : clsSqliteHandOnCommand<SAConnection, SAParameter, SAParameterCollection, SADataReader>
     {
-        private readonly SAParameterCollection _Parameters = new SAParameterCollection();
-
         public SACommand() { }
 
-        public SACommand(string commandText, SAConnection connection)
-        {
-            CommandText = commandText;
-            Connection = connection;
-        }
-
-        public override string CommandText { get; set; }
-
-        public override int CommandTimeout { get; set; } = 30;
-
-        public override CommandType CommandType { get; set; } = CommandType.Text;
-
-        public override bool DesignTimeVisible { get; set; }
-
-        public override UpdateRowSource UpdatedRowSource { get; set; }
-
-        public new SAConnection Connection { get; set; }
-
-        public new SAParameterCollection Parameters => _Parameters;
-
-        protected override DbConnection DbConnection { get => Connection; set => Connection = (SAConnection)value; }
-
-        protected override DbParameterCollection DbParameterCollection => _Parameters;
-
-        protected override DbTransaction DbTransaction { get; set; }
-
-        public override void Cancel() { }
-
-        public override void Prepare() { }
-
-        protected override DbParameter CreateDbParameter() => new SAParameter();
-
-        public override int ExecuteNonQuery()
-        {
-            using (var varCommand = funcCreateSqlite()) return varCommand.ExecuteNonQuery();
-        }
-
-        public override object ExecuteScalar()
-        {
-            using (var varCommand = funcCreateSqlite()) return varCommand.ExecuteScalar();
-        }
-
-        public new SADataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
-
-        public new SADataReader ExecuteReader(CommandBehavior behavior)
-        {
-            var varCommand = funcCreateSqlite();
-            try { return new SADataReader(varCommand.ExecuteReader(behavior), varCommand); }
-            catch { varCommand.Dispose(); throw; }
-        }
-
-        public new Task<SADataReader> ExecuteReaderAsync() => Task.FromResult(ExecuteReader(CommandBehavior.Default));
-
-        public new Task<SADataReader> ExecuteReaderAsync(CommandBehavior behavior) => Task.FromResult(ExecuteReader(behavior));
-
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ExecuteReader(behavior);
-
-        private SQLiteCommand funcCreateSqlite()
-        {
-            if (Connection?._Inner == null || Connection.State != ConnectionState.Open)
-                throw new InvalidOperationException("The connection is not open.");
-            var varCommand = new SQLiteCommand(CommandText, Connection._Inner)
-            {
-                CommandTimeout = CommandTimeout,
-                CommandType = CommandType,
-                Transaction = DbTransaction as SQLiteTransaction
-            };
-            foreach (SAParameter varParam in _Parameters)
-            {
-                varCommand.Parameters.Add(new SQLiteParameter((varParam.ParameterName ?? string.Empty).TrimStart('@', ':', '$'), varParam.Value ?? DBNull.Value));
-            }
-            return varCommand;
-        }
+        public SACommand(string commandText, SAConnection connection) : base(commandText, connection) { }
     }
 
     /// <summary>The members the engines name; SQLite is typeless, so the type is not passed on.</summary>
@@ -175,96 +41,14 @@ namespace iAnywhere.Data.SQLAnywhere
         VarChar
     }
 
-    public sealed class SAParameter : DbParameter
+    public sealed class SAParameter : clsSqliteHandOnParameter { }
+
+    public sealed class SAParameterCollection : clsSqliteHandOnParameterCollection<SAParameter>
     {
-        public override DbType DbType { get; set; } = DbType.String;
-        public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
-        public override bool IsNullable { get; set; }
-        public override string ParameterName { get; set; }
-        public override int Size { get; set; }
-        public override string SourceColumn { get; set; }
-        public override bool SourceColumnNullMapping { get; set; }
-        public override DataRowVersion SourceVersion { get; set; } = DataRowVersion.Current;
-        public override object Value { get; set; }
-        public override void ResetDbType() => DbType = DbType.String;
-    }
-
-    public sealed class SAParameterCollection : DbParameterCollection
-    {
-        private readonly List<SAParameter> _List = new List<SAParameter>();
-
-        private SAParameter funcAdd(string pName, object pValue)
-        {
-            var varParam = new SAParameter { ParameterName = pName, Value = pValue };
-            _List.Add(varParam);
-            return varParam;
-        }
-
         public SAParameter Add(string parameterName, SADbType saDbType) => funcAdd(parameterName, null);
 
         public SAParameter AddWithValue(string parameterName, object value) => funcAdd(parameterName, value);
-
-        public override int Add(object value) { _List.Add((SAParameter)value); return _List.Count - 1; }
-        public override void AddRange(Array values) { foreach (var varValue in values) Add(varValue); }
-        public override void Clear() => _List.Clear();
-        public override bool Contains(object value) => _List.Contains(value as SAParameter);
-        public override bool Contains(string value) => IndexOf(value) >= 0;
-        public override void CopyTo(Array array, int index) => ((ICollection)_List).CopyTo(array, index);
-        public override int Count => _List.Count;
-        public override IEnumerator GetEnumerator() => _List.GetEnumerator();
-        protected override DbParameter GetParameter(int index) => _List[index];
-        protected override DbParameter GetParameter(string parameterName) => _List[IndexOf(parameterName)];
-        public override int IndexOf(object value) => _List.IndexOf(value as SAParameter);
-        public override int IndexOf(string parameterName) => _List.FindIndex(p => p.ParameterName == parameterName);
-        public override void Insert(int index, object value) => _List.Insert(index, (SAParameter)value);
-        public override void Remove(object value) => _List.Remove(value as SAParameter);
-        public override void RemoveAt(int index) => _List.RemoveAt(index);
-        public override void RemoveAt(string parameterName) => _List.RemoveAt(IndexOf(parameterName));
-        protected override void SetParameter(int index, DbParameter value) => _List[index] = (SAParameter)value;
-        protected override void SetParameter(string parameterName, DbParameter value) => _List[IndexOf(parameterName)] = (SAParameter)value;
-        public override object SyncRoot => ((ICollection)_List).SyncRoot;
     }
 
-    /// <summary>Wraps the SQLite reader; closing it also disposes the SQLite command behind it.</summary>
-    public sealed class SADataReader : DbDataReader
-    {
-        private readonly DbDataReader _Reader;
-        private readonly IDisposable _Command;
-
-        internal SADataReader(DbDataReader pReader, IDisposable pCommand) { _Reader = pReader; _Command = pCommand; }
-
-        public override int Depth => _Reader.Depth;
-        public override int FieldCount => _Reader.FieldCount;
-        public override bool HasRows => _Reader.HasRows;
-        public override bool IsClosed => _Reader.IsClosed;
-        public override int RecordsAffected => _Reader.RecordsAffected;
-        public override object this[int ordinal] => _Reader[ordinal];
-        public override object this[string name] => _Reader[name];
-        public override void Close() { _Reader.Close(); _Command.Dispose(); }
-        public override DataTable GetSchemaTable() => _Reader.GetSchemaTable();
-        public override bool GetBoolean(int ordinal) => _Reader.GetBoolean(ordinal);
-        public override byte GetByte(int ordinal) => _Reader.GetByte(ordinal);
-        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => _Reader.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
-        public override char GetChar(int ordinal) => _Reader.GetChar(ordinal);
-        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => _Reader.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
-        public override string GetDataTypeName(int ordinal) => _Reader.GetDataTypeName(ordinal);
-        public override DateTime GetDateTime(int ordinal) => _Reader.GetDateTime(ordinal);
-        public override decimal GetDecimal(int ordinal) => _Reader.GetDecimal(ordinal);
-        public override double GetDouble(int ordinal) => _Reader.GetDouble(ordinal);
-        public override IEnumerator GetEnumerator() => ((IEnumerable)_Reader).GetEnumerator();
-        public override Type GetFieldType(int ordinal) => _Reader.GetFieldType(ordinal);
-        public override float GetFloat(int ordinal) => _Reader.GetFloat(ordinal);
-        public override Guid GetGuid(int ordinal) => _Reader.GetGuid(ordinal);
-        public override short GetInt16(int ordinal) => _Reader.GetInt16(ordinal);
-        public override int GetInt32(int ordinal) => _Reader.GetInt32(ordinal);
-        public override long GetInt64(int ordinal) => _Reader.GetInt64(ordinal);
-        public override string GetName(int ordinal) => _Reader.GetName(ordinal);
-        public override int GetOrdinal(string name) => _Reader.GetOrdinal(name);
-        public override string GetString(int ordinal) => _Reader.GetString(ordinal);
-        public override object GetValue(int ordinal) => _Reader.GetValue(ordinal);
-        public override int GetValues(object[] values) => _Reader.GetValues(values);
-        public override bool IsDBNull(int ordinal) => _Reader.IsDBNull(ordinal);
-        public override bool NextResult() => _Reader.NextResult();
-        public override bool Read() => _Reader.Read();
-    }
+    public sealed class SADataReader : clsSqliteHandOnDataReader { }
 }

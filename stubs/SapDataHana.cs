@@ -8,253 +8,39 @@
 // variable STUBS_SQLITE_DIR, else Path.GetTempPath().
 // Example: "Server=hana01:30015;DatabaseName=HXE;UserName=u;Password=p" -> <dir>/hana_hana01_30015_hxe.sqlite
 // Parameters are matched by name with the prefix (@ : $) ignored; their declared type is ignored.
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.Data;
+// The wrapper itself is shared with the other database stand-ins: SqliteHandOn.cs.
 using System.Data.Common;
-using System.Data.SQLite;
-using System.IO;
-using System.Text.RegularExpressions;
-using System.Threading.Tasks;
+using stubs;
 
 namespace Sap.Data.Hana
 {
-    public sealed class HanaConnection : DbConnection
+    public sealed class HanaConnection : clsSqliteHandOnConnection
     {
-        internal SQLiteConnection _Inner;
-        private string _FilePath = string.Empty;
-
         public HanaConnection() { }
 
-        public HanaConnection(string connectionString) { ConnectionString = connectionString; }
-
-        public override string ConnectionString { get; set; } = string.Empty;
-
-        public override string Database => Path.GetFileNameWithoutExtension(_FilePath);
-
-        public override string DataSource => _FilePath;
-
-        public override string ServerVersion => _Inner?.ServerVersion ?? string.Empty;
-
-        public override ConnectionState State => _Inner?.State ?? ConnectionState.Closed;
-
-        public override void Open()
-        {
-            if (State == ConnectionState.Open) throw new InvalidOperationException("The connection is already open.");
-            _FilePath = funcGetFilePath(ConnectionString);
-            _Inner?.Dispose();
-            _Inner = new SQLiteConnection("Data Source=" + _FilePath);
-            _Inner.Open();
-        }
-
-        public override void Close() => _Inner?.Close();
-
-        public override void ChangeDatabase(string databaseName) => throw new NotSupportedException();
-
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => _Inner.BeginTransaction(isolationLevel);
+        public HanaConnection(string connectionString) : base(connectionString) { }
 
         protected override DbCommand CreateDbCommand() => new HanaCommand(null, this);
 
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing) { _Inner?.Dispose(); _Inner = null; }
-            base.Dispose(disposing);
-        }
-
-        private static string funcGetFilePath(string pConnectionString)
-        {
-            var varBuilder = new DbConnectionStringBuilder { ConnectionString = pConnectionString ?? string.Empty };
-            var varParts = new List<string>();
-            foreach (var varKeys in new[] { new[] { "Server" }, new[] { "DatabaseName", "Database" } })
-            {
-                foreach (var varKey in varKeys)
-                {
-                    if (varBuilder.TryGetValue(varKey, out object varValue) && !string.IsNullOrWhiteSpace(varValue?.ToString()))
-                    {
-                        varParts.Add(varValue.ToString().Trim());
-                        break;
-                    }
-                }
-            }
-            var varName = Regex.Replace(string.Join("_", varParts).ToLowerInvariant(), @"[^a-z0-9._-]", "_");
-            if (varName.Length == 0) varName = "default";
-            var varDir = Environment.GetEnvironmentVariable("STUBS_SQLITE_DIR");
-            if (string.IsNullOrEmpty(varDir)) varDir = Path.GetTempPath();
-            Directory.CreateDirectory(varDir);
-            return Path.Combine(varDir, "hana_" + varName + ".sqlite");
-        }
+        protected override string funcGetFilePath(string pConnectionString)
+            => funcGetSqlitePath("hana", funcJoinValues(pConnectionString, new[] { "Server" }, new[] { "DatabaseName", "Database" }));
     }
 
-    public sealed class HanaCommand : DbCommand
+    public sealed class HanaCommand : clsSqliteHandOnCommand<HanaConnection, HanaParameter, HanaParameterCollection, HanaDataReader>
     {
-        private readonly HanaParameterCollection _Parameters = new HanaParameterCollection();
-
         public HanaCommand() { }
 
-        public HanaCommand(string commandText, HanaConnection connection)
-        {
-            CommandText = commandText;
-            Connection = connection;
-        }
-
-        public override string CommandText { get; set; }
-
-        public override int CommandTimeout { get; set; } = 30;
-
-        public override CommandType CommandType { get; set; } = CommandType.Text;
-
-        public override bool DesignTimeVisible { get; set; }
-
-        public override UpdateRowSource UpdatedRowSource { get; set; }
-
-        public new HanaConnection Connection { get; set; }
-
-        public new HanaParameterCollection Parameters => _Parameters;
-
-        protected override DbConnection DbConnection { get => Connection; set => Connection = (HanaConnection)value; }
-
-        protected override DbParameterCollection DbParameterCollection => _Parameters;
-
-        protected override DbTransaction DbTransaction { get; set; }
-
-        public override void Cancel() { }
-
-        public override void Prepare() { }
-
-        protected override DbParameter CreateDbParameter() => new HanaParameter();
-
-        public override int ExecuteNonQuery()
-        {
-            using (var varCommand = funcCreateSqlite()) return varCommand.ExecuteNonQuery();
-        }
-
-        public override object ExecuteScalar()
-        {
-            using (var varCommand = funcCreateSqlite()) return varCommand.ExecuteScalar();
-        }
-
-        public new HanaDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
-
-        public new HanaDataReader ExecuteReader(CommandBehavior behavior)
-        {
-            var varCommand = funcCreateSqlite();
-            try { return new HanaDataReader(varCommand.ExecuteReader(behavior), varCommand); }
-            catch { varCommand.Dispose(); throw; }
-        }
-
-        public new Task<HanaDataReader> ExecuteReaderAsync() => Task.FromResult(ExecuteReader(CommandBehavior.Default));
-
-        public new Task<HanaDataReader> ExecuteReaderAsync(CommandBehavior behavior) => Task.FromResult(ExecuteReader(behavior));
-
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ExecuteReader(behavior);
-
-        private SQLiteCommand funcCreateSqlite()
-        {
-            if (Connection?._Inner == null || Connection.State != ConnectionState.Open)
-                throw new InvalidOperationException("The connection is not open.");
-            var varCommand = new SQLiteCommand(CommandText, Connection._Inner)
-            {
-                CommandTimeout = CommandTimeout,
-                CommandType = CommandType,
-                Transaction = DbTransaction as SQLiteTransaction
-            };
-            foreach (HanaParameter varParam in _Parameters)
-            {
-                varCommand.Parameters.Add(new SQLiteParameter((varParam.ParameterName ?? string.Empty).TrimStart('@', ':', '$'), varParam.Value ?? DBNull.Value));
-            }
-            return varCommand;
-        }
+        public HanaCommand(string commandText, HanaConnection connection) : base(commandText, connection) { }
     }
 
-    public sealed class HanaParameter : DbParameter
+    public sealed class HanaParameter : clsSqliteHandOnParameter { }
+
+    public sealed class HanaParameterCollection : clsSqliteHandOnParameterCollection<HanaParameter>
     {
-        public override DbType DbType { get; set; } = DbType.String;
-        public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
-        public override bool IsNullable { get; set; }
-        public override string ParameterName { get; set; }
-        public override int Size { get; set; }
-        public override string SourceColumn { get; set; }
-        public override bool SourceColumnNullMapping { get; set; }
-        public override DataRowVersion SourceVersion { get; set; } = DataRowVersion.Current;
-        public override object Value { get; set; }
-        public override void ResetDbType() => DbType = DbType.String;
+        public HanaParameter Add(string parameterName, object value) => funcAdd(parameterName, value);
+
+        public HanaParameter AddWithValue(string parameterName, object value) => funcAdd(parameterName, value);
     }
 
-    public sealed class HanaParameterCollection : DbParameterCollection
-    {
-        private readonly List<HanaParameter> _List = new List<HanaParameter>();
-
-        public HanaParameter Add(string parameterName, object value)
-        {
-            var varParam = new HanaParameter { ParameterName = parameterName, Value = value };
-            _List.Add(varParam);
-            return varParam;
-        }
-
-        public HanaParameter AddWithValue(string parameterName, object value) => Add(parameterName, value);
-
-        public override int Add(object value) { _List.Add((HanaParameter)value); return _List.Count - 1; }
-        public override void AddRange(Array values) { foreach (var varValue in values) Add(varValue); }
-        public override void Clear() => _List.Clear();
-        public override bool Contains(object value) => _List.Contains(value as HanaParameter);
-        public override bool Contains(string value) => IndexOf(value) >= 0;
-        public override void CopyTo(Array array, int index) => ((ICollection)_List).CopyTo(array, index);
-        public override int Count => _List.Count;
-        public override IEnumerator GetEnumerator() => _List.GetEnumerator();
-        protected override DbParameter GetParameter(int index) => _List[index];
-        protected override DbParameter GetParameter(string parameterName) => _List[IndexOf(parameterName)];
-        public override int IndexOf(object value) => _List.IndexOf(value as HanaParameter);
-        public override int IndexOf(string parameterName) => _List.FindIndex(p => p.ParameterName == parameterName);
-        public override void Insert(int index, object value) => _List.Insert(index, (HanaParameter)value);
-        public override void Remove(object value) => _List.Remove(value as HanaParameter);
-        public override void RemoveAt(int index) => _List.RemoveAt(index);
-        public override void RemoveAt(string parameterName) => _List.RemoveAt(IndexOf(parameterName));
-        protected override void SetParameter(int index, DbParameter value) => _List[index] = (HanaParameter)value;
-        protected override void SetParameter(string parameterName, DbParameter value) => _List[IndexOf(parameterName)] = (HanaParameter)value;
-        public override object SyncRoot => ((ICollection)_List).SyncRoot;
-    }
-
-    /// <summary>Wraps the SQLite reader; closing it also disposes the SQLite command behind it.</summary>
-    public sealed class HanaDataReader : DbDataReader
-    {
-        private readonly DbDataReader _Reader;
-        private readonly IDisposable _Command;
-
-        internal HanaDataReader(DbDataReader pReader, IDisposable pCommand) { _Reader = pReader; _Command = pCommand; }
-
-        public override int Depth => _Reader.Depth;
-        public override int FieldCount => _Reader.FieldCount;
-        public override bool HasRows => _Reader.HasRows;
-        public override bool IsClosed => _Reader.IsClosed;
-        public override int RecordsAffected => _Reader.RecordsAffected;
-        public override object this[int ordinal] => _Reader[ordinal];
-        public override object this[string name] => _Reader[name];
-        public override void Close() { _Reader.Close(); _Command.Dispose(); }
-        public override DataTable GetSchemaTable() => _Reader.GetSchemaTable();
-        public override bool GetBoolean(int ordinal) => _Reader.GetBoolean(ordinal);
-        public override byte GetByte(int ordinal) => _Reader.GetByte(ordinal);
-        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) => _Reader.GetBytes(ordinal, dataOffset, buffer, bufferOffset, length);
-        public override char GetChar(int ordinal) => _Reader.GetChar(ordinal);
-        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) => _Reader.GetChars(ordinal, dataOffset, buffer, bufferOffset, length);
-        public override string GetDataTypeName(int ordinal) => _Reader.GetDataTypeName(ordinal);
-        public override DateTime GetDateTime(int ordinal) => _Reader.GetDateTime(ordinal);
-        public override decimal GetDecimal(int ordinal) => _Reader.GetDecimal(ordinal);
-        public override double GetDouble(int ordinal) => _Reader.GetDouble(ordinal);
-        public override IEnumerator GetEnumerator() => ((IEnumerable)_Reader).GetEnumerator();
-        public override Type GetFieldType(int ordinal) => _Reader.GetFieldType(ordinal);
-        public override float GetFloat(int ordinal) => _Reader.GetFloat(ordinal);
-        public override Guid GetGuid(int ordinal) => _Reader.GetGuid(ordinal);
-        public override short GetInt16(int ordinal) => _Reader.GetInt16(ordinal);
-        public override int GetInt32(int ordinal) => _Reader.GetInt32(ordinal);
-        public override long GetInt64(int ordinal) => _Reader.GetInt64(ordinal);
-        public override string GetName(int ordinal) => _Reader.GetName(ordinal);
-        public override int GetOrdinal(string name) => _Reader.GetOrdinal(name);
-        public override string GetString(int ordinal) => _Reader.GetString(ordinal);
-        public override object GetValue(int ordinal) => _Reader.GetValue(ordinal);
-        public override int GetValues(object[] values) => _Reader.GetValues(values);
-        public override bool IsDBNull(int ordinal) => _Reader.IsDBNull(ordinal);
-        public override bool NextResult() => _Reader.NextResult();
-        public override bool Read() => _Reader.Read();
-    }
+    public sealed class HanaDataReader : clsSqliteHandOnDataReader { }
 }

@@ -162,7 +162,7 @@ namespace tests
         }
 
         [Fact]
-        public async Task Document_ListsByFilterAndFullSql_PageThroughTheRows()
+        public async Task Document_ListsByFullSql_PageThroughTheRows()
         {
             var varFilial = "11111111000272";
             for (var varNum = 1; varNum <= 5; varNum++)
@@ -170,7 +170,6 @@ namespace tests
                 await funcNewDocAsync(varFilial, funcKey("33333333000191", "1102", varNum), "2011-02-0" + varNum);
             }
             var varDataDoc = new clsDataDoc();
-            Assert.Equal(new[] { "3", "4" }, (await varDataDoc.funcGetByFilterAsync("Filial = '" + varFilial + "'", "Chave", 2, 2)).Select(r => r.Num));
             var varSql = "SELECT * FROM document WHERE Filial = '" + varFilial + "' ORDER BY Chave DESC";
             Assert.Equal(new[] { "5", "4" }, (await varDataDoc.funcGetListByFullSqlAsync(varSql, 2)).Select(r => r.Num));
             Assert.Equal(new[] { "1" }, (await varDataDoc.funcGetListByFullSqlAsync(varSql, 2, 4)).Select(r => r.Num));

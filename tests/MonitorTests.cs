@@ -27,6 +27,7 @@ namespace tests
         private readonly string _OldRun = funcGetRunValue();
         private readonly string _OldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly string _OldContacts = Environment.GetEnvironmentVariable("MAUTIC_CONTACTS_FILE");
+        private readonly string _OldCheckIp = Environment.GetEnvironmentVariable("MONITOR_CHECKIP_URL");
 
         public MonitorTests()
         {
@@ -37,6 +38,9 @@ namespace tests
             File.WriteAllText(Path.Combine(_TargetDir, "Monitor.exe"), string.Empty);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_Folder, "config"));
             Environment.SetEnvironmentVariable("MAUTIC_CONTACTS_FILE", _Contacts);
+            // The external address check reads a file on this machine.
+            File.WriteAllText(Path.Combine(_Folder, "checkip.txt"), "Current IP Address: 177.104.56.23");
+            Environment.SetEnvironmentVariable("MONITOR_CHECKIP_URL", new Uri(Path.Combine(_Folder, "checkip.txt")).AbsoluteUri);
         }
 
         public void Dispose()
@@ -46,6 +50,7 @@ namespace tests
             else { Monitor.clsStartUpManager.AddApplicationToStartup(_OldRun); }
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _OldConfig);
             Environment.SetEnvironmentVariable("MAUTIC_CONTACTS_FILE", _OldContacts);
+            Environment.SetEnvironmentVariable("MONITOR_CHECKIP_URL", _OldCheckIp);
             Directory.Delete(_Folder, true);
         }
 
@@ -67,7 +72,7 @@ namespace tests
         }
 
         [Fact]
-        public void Uninstall_TagsContactFoundByFingerprint_AndRemovesStartupEntries()
+        public void Uninstall_TagsContactFoundByAddressAndFingerprint_AndRemovesStartupEntries()
         {
             funcSeed(new JArray(new JObject(new JProperty("tag", "A"))));
             Monitor.clsFunction.funcSetRegisterValue("MauticId", string.Empty, false);
@@ -79,6 +84,7 @@ namespace tests
             JObject varContact = funcContact("12");
             Assert.Equal("A, MONITOR_UNINSTALLED", funcTags(varContact));
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), (string)varContact["fields"]["all"]["monitor_uninstaller_date"]);
+            Assert.Null(funcContact("13")["fields"]["all"]["monitor_uninstaller_date"]);
             Assert.Null(funcGetRunValue());
             Assert.False(File.Exists(_Shortcut));
         }
@@ -120,13 +126,14 @@ namespace tests
         }
 
         /// <summary>
-        /// Contact 12 is this machine's (its serial number is the fingerprint); contact 13 is another machine's.
+        /// Contact 12 is this machine's (its serial number is the fingerprint, on the address of the check); contact
+        /// 13 is another machine's, with no address.
         /// </summary>
         private void funcSeed(JArray pTags)
         {
             var varAll = new JArray(
                 new JObject(new JProperty("id", "12"), new JProperty("tags", pTags), new JProperty("fields", new JObject(new JProperty("all", new JObject(
-                    new JProperty("id", "12"), new JProperty("monitor_serial_number", util.fiscal.io.clsFingerPrint.Value()), new JProperty("monitor_uninstaller_date", "2024-01-01")))))),
+                    new JProperty("id", "12"), new JProperty("ip", "177.104.56.23"), new JProperty("monitor_serial_number", util.fiscal.io.clsFingerPrint.Value()), new JProperty("monitor_uninstaller_date", "2024-01-01")))))),
                 new JObject(new JProperty("id", "13"), new JProperty("tags", new JArray(new JObject(new JProperty("tag", "MONITOR_UNINSTALLED")))), new JProperty("fields", new JObject(new JProperty("all", new JObject(
                     new JProperty("id", "13"), new JProperty("monitor_serial_number", "OTHER-MACHINE")))))));
             File.WriteAllText(_Contacts, varAll.ToString());

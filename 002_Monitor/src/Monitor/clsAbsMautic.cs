@@ -334,7 +334,8 @@ namespace Monitor
         }
 
         /// <summary>
-        /// Downloads the IP-check page through the configured proxy and takes the first dotted-quad
+        /// Downloads the IP-check page (MONITOR_CHECKIP_URL, else checkip.dyndns.org) through the
+        /// configured proxy and takes the first dotted-quad
         /// in it. Any error, including a page with no match, yields "".
         /// </summary>
         protected string funcGetExternalIp()
@@ -343,7 +344,8 @@ namespace Monitor
             {
                 string _IP = string.Empty;
 
-                _IP = new WebClient { Proxy = _WebProxy }.DownloadString("http://checkip.dyndns.org/");
+                string _CheckIpUrl = Environment.GetEnvironmentVariable("MONITOR_CHECKIP_URL");
+                _IP = new WebClient { Proxy = _WebProxy }.DownloadString(string.IsNullOrEmpty(_CheckIpUrl) ? "http://checkip.dyndns.org/" : _CheckIpUrl);
 
                 Regex regex = new Regex(@"\d{1,3}\.\d{1,3}\.\d{1,3}\.\d{1,3}");
                 _IP = regex.Matches(_IP)[0].ToString();

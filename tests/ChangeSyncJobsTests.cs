@@ -35,6 +35,20 @@ namespace tests
         }
 
         [Fact]
+        public async Task ChangeHistoryOfABranchIsListedThroughItsView()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varStart = DateTime.Now.AddSeconds(-1).ToString("yyyy-MM-ddTHH:mm:ss");
+            var varDataFilial = new clsDataFilial();
+            var varFilial = await varDataFilial.funcInsertAsync(await varDataFilial.funcNewFilialAsync(new Partner { ID = "13131313000155", Name = "Hist" }));
+            varFilial.Nome = "Hist 2";
+            await varDataFilial.funcUpdateAsync(varFilial, true);
+            var varEnd = DateTime.Now.AddSeconds(1).ToString("yyyy-MM-ddTHH:mm:ss");
+            Assert.Contains(await new clsDataObjectChange().funcGetListAsync(varFilial, varStart, varEnd), r => r.ucNewValue == "Hist 2");
+            await varDataFilial.funcDeleteAsync(varFilial);
+        }
+
+        [Fact]
         public async Task SyncQueueLeadsBackToTheRecordAndGenericWritesInsertOrUpdate()
         {
             await clsTestData.funcInitializeAsync();

@@ -42,6 +42,21 @@ namespace tests
             Assert.Equal(1, await varDao.funcReleaseAsync(varList));
         }
 
+        [Fact]
+        public async Task LicencesAreCountedAndReleasedInBlocksThatFitTheirNumberExactly()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varDao = new clsDataLpcoHeader();
+            foreach (var varNum in new[] { "L12A", "L12B", "L12C" })
+            {
+                await varDao.funcSaveAsync(new LpcoHeader { LpcoNum = varNum });
+            }
+            var varLinks = new List<LpcoDueLink> { new LpcoDueLink { LpcoNum = "L12A" }, new LpcoDueLink { LpcoNum = "L12B" } };
+            Assert.Equal(2, await varDao.funcGetTotalAsync(varLinks, 1));
+            Assert.Equal(2, await varDao.funcReleaseAsync(varLinks, 2));
+            Assert.Equal(1, await varDao.funcReleaseAsync(new List<LpcoDueLink> { new LpcoDueLink { LpcoNum = "L12C" } }, 1));
+        }
+
         private static async Task funcSyncAsync(params string[] pRules)
         {
             await new clsDataComexDeadLine().funcSyncAsync(pRules.Select(r => r.Split('|')).Select(r => new ComexDeadLine { NCM = r[0], State = r[1], Scope = r[2], DeadLine = r[3] }).ToList());

@@ -54,7 +54,7 @@ namespace tests
             await new clsDataDocHeadText().funcSaveAsync(new DocHeadText { Chave = pKey, infCpl = "Pedido 11" });
             await new clsDataDocHeadText().funcSaveAsync(new DocHeadText { Chave = pKey, infCpl = "Pedido 12" });
             await new clsDataDocDuplicate().funcInsertAsync(new DocDuplicate { Chave = pKey, nDup = "001", vDup = "75,25" });
-            await new clsDataEvent790700().funcInsertAsync(new Event790700 { Chave = pKey, tpEvento = "790700", nSeqEvento = "1", nDue = "1", nItem = "1", nItemDue = "1", qItem = "5" });
+            await new clsDataEvent790700().funcInsertAsync(new Event790700 { Chave = pKey, tpEvento = "790700", nSeqEvento = "1", nDue = "24BR0001234567", nItem = "2", nItemDue = "1", qItem = "5" });
         }
 
         // The rows of the documents in all those tables: counted, or released.
@@ -162,6 +162,23 @@ namespace tests
         }
 
         [Fact]
+        public void AccessKey_IssueTimeIsOnThe24HourClock()
+        {
+            var varBefore = DateTime.Now.ToString("HH");
+            var varDoc = new clsDataDoc().funcGetDocFromKey("11111111000191", "35240312345678000195570020000456781000012345");
+            Assert.Contains(varDoc.HrEmi.Substring(0, 2), new[] { varBefore, DateTime.Now.ToString("HH") });
+        }
+
+        [Fact]
+        public async Task Document_TotalOfValuesKeepsTheDecimalComma()
+        {
+            await funcNewDocAsync("11111111001333", funcKey("13131313000191", "2410", 1), "2024-10-01", "15230,75");
+            await funcNewDocAsync("11111111001333", funcKey("13131313000191", "2410", 2), "2024-10-01", "1010,10");
+            var varResume = await new clsDataDoc().funcGetQuantValueByFullSqlAsync("quant", "total", "select count(chave) as quant, sum(document.valor) as total from document where Filial = '11111111001333'");
+            Assert.Equal(16240.85, varResume.Value, 6);
+        }
+
+        [Fact]
         public async Task Document_ListsByFullSql_PageThroughTheRows()
         {
             var varFilial = "11111111000272";
@@ -218,8 +235,8 @@ namespace tests
             varView.xMotivo = "Visto";
             await new clsDataDocView().funcUpdateDocAsync(varView);
             Assert.Equal("Visto", (await new clsDataDoc().funcGetListByChaveAsync(varKey)).Single().xMotivo);
-            var var790700 = await new clsDataDocEvent790700().funcGetItemByKeyAsync(new ObjDocView { FiliaKey = varFilial, DocmtKey = varKey, EventKey = "790700", SequcKey = "1" });
-            Assert.Equal(varFilial + "|5", var790700.Filial + "|" + var790700.qItem);
+            var var790700 = await new clsDataDocEvent790700().funcGetItemByKeyAsync(new ObjDocView { FiliaKey = varFilial, DocmtKey = varKey, EventKey = "790700", SequcKey = "1", NItemKey = "02" });
+            Assert.Equal(varFilial + "|24BR0001234567|2|5", var790700.Filial + "|" + var790700.nDue + "|" + var790700.nItem + "|" + var790700.qItem);
 
             var varSql = "SELECT document.*, event.tpEvento AS TpEvento, event.xJust AS EvtxJust, event.xJust AS Reason, event790700.qItem, docitem.xProd, doclink.RefKey AS LinkRefKey"
                 + " FROM document JOIN event ON event.Chave = document.Chave JOIN event790700 ON event790700.Chave = document.Chave JOIN docitem ON docitem.Chave = document.Chave"
@@ -264,6 +281,18 @@ namespace tests
             Assert.True(File.Exists(varPath));
             Assert.True(clsDataGeral.funcReleaseBinary(varDbaSrv, new List<string> { varPath }));
             Assert.False(File.Exists(varPath) || File.Exists(varPath.Replace(".xml", ".pdf")));
+        }
+
+        [Fact]
+        public void Binary_ReleasedWithThePathAsGiven()
+        {
+            var varFolder = Path.Combine(clsTestData.DataFolder, "Fiscal.io");
+            var varPath = Path.Combine(varFolder, "K13_DFeDist.XML");
+            Directory.CreateDirectory(varFolder);
+            File.WriteAllText(varPath, "<nfe/>");
+            File.WriteAllText(Path.Combine(varFolder, "K13_DFeDist.pdf"), "%PDF");
+            Assert.True(clsDataGeral.funcReleaseBinary(new Configuration { ZalnolixFileStore = "DBASRV" }, varPath));
+            Assert.Empty(Directory.GetFiles(varFolder));
         }
 
         [Fact]
@@ -374,6 +403,26 @@ namespace tests
                     clsFunction.funcSetRegisterValue(varItem.Key, varItem.Value[0] ?? "", false);
                     clsFunction.funcSetRegisterValue(varItem.Key, varItem.Value[1] ?? "", true);
                 }
+            }
+        }
+
+        [Fact]
+        public void Profile_EditedKeepsItsPlaceBeforeTheProfilesSavedAfterIt()
+        {
+            var varConStr = new clsZalnolixConStr();
+            var varFile = new clsFileManager().funcGetZalnolixConfigFile();
+            var varSaved = File.ReadAllText(varFile);
+            try
+            {
+                var varInUse = varConStr.funcLoadZalnolixConfigBuffer().First();
+                varConStr.funcSaveZalnolixConfigBuffer(new ZalnolixConStrModel { ZalnolixGuid = "P14-GUID", ZalnolixType = "POSTGRESQL", ZalnolixConStr = new clsSecurity().funcEncryptTextSymetric("Host=db.local", false) });
+                varInUse.ZalnolixDesc = "Local";
+                varConStr.funcSaveZalnolixConfigBuffer(varInUse);
+                Assert.Equal(new[] { varInUse.ZalnolixGuid, "P14-GUID" }, varConStr.funcLoadZalnolixConfigBuffer().Select(r => r.ZalnolixGuid));
+            }
+            finally
+            {
+                File.WriteAllText(varFile, varSaved);
             }
         }
 

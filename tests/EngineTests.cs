@@ -219,6 +219,15 @@ namespace tests
                 {
                     await funcRunDialectAsync(pType, varGuid);
                 }
+                else
+                {
+                    // ODBC binds named parameters by position.
+                    using (var varDatabase = await varFactory.funcGetClassAsync())
+                    {
+                        var varFound = await varDatabase.funcQueryAsync<Tag>("select * from tag where Code = @Code", new Dictionary<string, object> { { "Code", "ENG2" } });
+                        Assert.Equal("Changed", varFound.Single().Nome);
+                    }
+                }
                 using (var varDatabase = await varFactory.funcGetClassAsync())
                 {
                     var varTables = (await varDatabase.funcGetTablesAsync()).Select(r => r.TableName.ToLower()).ToList();

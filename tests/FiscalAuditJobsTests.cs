@@ -71,5 +71,16 @@ namespace tests
             Assert.Equal(1, await varDataFlow.funcDeleteAsync(varFlow));
             Assert.False(await varDataFlow.funcExistAsync("WF-C100"));
         }
+
+        [Fact]
+        public async Task WorkFlow_ContentSavedAgain_IsReadBackChanged()
+        {
+            var varDataFlow = new clsDataWorkFlow();
+            var varFlow = await varDataFlow.funcInsertAsync(new WorkFlow { ID = "WF-C190", WorkType = "PROC-EFD-ICMS-IPI-C190" });
+            await varDataFlow.funcSaveContent(varFlow, "<flow>1</flow>");
+            await varDataFlow.funcSaveContent(varFlow, "<flow>2</flow>");
+            Assert.Equal("<flow>2</flow>", await varDataFlow.funcGetContent(varFlow));
+            await varDataFlow.funcDeleteAsync(varFlow);
+        }
     }
 }

@@ -164,6 +164,50 @@ namespace tests
         }
 
         [Fact]
+        public async Task SecondSaveOfTheSameObject_IsWritten_ForBranchCertificateAlertPluginAndConfig()
+        {
+            var varDataFilial = new clsDataFilial();
+            var varFilial = await varDataFilial.funcInsertAsync(await varDataFilial.funcNewFilialAsync(new Partner { ID = "66777888000112", Name = "Twice" }));
+            var varDataCert = new clsDataCertificate();
+            var varCert = await varDataCert.funcInsertAsync(new Certificate { CrtSerial = "SER12", CrtType = "A1" });
+            var varDataAlert = new clsDataCertAlert(null);
+            var varAlert = await varDataAlert.funcInsertAsync(new CertAlert { CrtSerial = "SER12", AlertType = "EXPIRE-30" });
+            foreach (var varValue in new[] { "1", "2" })
+            {
+                varFilial.Nome = "Twice " + varValue;
+                await varDataFilial.funcUpdateAsync(varFilial, false);
+                varCert.CrtType = "A" + varValue;
+                await varDataCert.funcUpdateAsync(varCert);
+                varAlert.AlertType = "EXPIRE-" + varValue;
+                await varDataAlert.funcUpdateAsync(varAlert);
+            }
+            await varDataFilial.funcResetBufferAsync();
+            await varDataCert.funcResetBufferAsync();
+            await varDataAlert.funcResetBufferAsync();
+            Assert.Equal("Twice 2", (await varDataFilial.funcGetItemByKeyAsync(varFilial.CNPJ)).Nome);
+            Assert.Equal("A2", (await varDataCert.funcGetItemByKeyAsync("SER12")).CrtType);
+            Assert.NotNull(await varDataAlert.funcGetItemByKeyAsync("SER12", "EXPIRE-2"));
+            await varDataCert.funcDeleteAsync(varCert);
+            await varDataFilial.funcDeleteAsync(varFilial);
+
+            var varDataPlugin = new clsDataPlugin();
+            var varPlugin = new Plugin { plGuid = "PL12", plVersion = "1.0.0" };
+            await varDataPlugin.funcInsertAsync(varPlugin);
+            varPlugin.plVersion = "1.1.0";
+            await varDataPlugin.funcUpdateAsync(varPlugin);
+            Assert.Equal("1.1.0", (await varDataPlugin.funcGetByFilterAsync("plGuid = 'PL12'")).Single().plVersion);
+
+            // A configuration inserted under an ID that is already stored updates that row.
+            var varDataConfig = new clsDataConfig();
+            var varConfig = await varDataConfig.funcGetItemByKeyAsync();
+            varConfig.UserCompany = "P12 Ltda";
+            varConfig.NotShowExitConfirm = "X";
+            await varDataConfig.funcInsertAsync(varConfig);
+            var varStored = (await varDataConfig.funcGetListAsync()).Single(r => r.ID == varConfig.ID);
+            Assert.Equal("P12 Ltda|X", varStored.UserCompany + "|" + varStored.NotShowExitConfirm);
+        }
+
+        [Fact]
         public async Task Channel_NewReceiveAndSender_FoundByBatchMachineFolderEmail_ActiveByBranch_AndSqlQueries()
         {
             var varDataChannel = new clsDataChannel();

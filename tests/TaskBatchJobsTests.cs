@@ -82,5 +82,17 @@ namespace tests
             await varSatDao.funcUpdateAsync(varSat, true);
             Assert.Equal("X", (await varSatDao.funcGetListByFilialAsync("F5")).Single().Selected);
         }
+
+        [Fact]
+        public async Task ListUpdateWritesEveryRowByItsKey()
+        {
+            await clsTestData.funcInitializeAsync();
+            var varMasterDao = new clsDataDFeMaster();
+            var varList = new List<DFeMaster> { new DFeMaster { dmId = "M12A", dmState = "SP" }, new DFeMaster { dmId = "M12B", dmState = "SP" } };
+            await varMasterDao.funcInsertByListAsync(varList);
+            varList.ForEach(r => r.dmState = "RJ");
+            Assert.Equal(2, await varMasterDao.funcUpdateByListAsync(varList));
+            Assert.Equal("RJ|RJ", (await varMasterDao.funcGetItemByKeyAsync("M12A")).dmState + "|" + (await varMasterDao.funcGetItemByKeyAsync("M12B")).dmState);
+        }
     }
 }

@@ -67,9 +67,9 @@ namespace data.fiscal.io
     protected List<List<string>> funcGetListByBlock(List<string> pStrList, int pQueryLimit)
     {
       var varclsParam = new clsDataParameter();
-      int varBlocoCount = pStrList.Count() / pQueryLimit;
+      int varBlocoCount = (pStrList.Count() + pQueryLimit - 1) / pQueryLimit;
       var varListReturn = new List<List<string>>();
-      for (int i = 0; i <= varBlocoCount; i++)
+      for (int i = 0; i < varBlocoCount; i++)
       {
         var varXs = pStrList.Skip(i * pQueryLimit).Take(pQueryLimit);
         varListReturn.Add(varXs.ToList());
@@ -627,6 +627,11 @@ namespace data.fiscal.io
           if (varValue.Contains("sum(document.valor)"))
             varValue = varValue.Replace("sum(document.valor)", "sum(cast(replace(coalesce(nullif(document.valor, ''), '0'), ',', '.') as DECIMAL))");
         }
+        else if (varZalnolixType.Equals("SQLLITE"))
+        {
+          if (varValue.Contains("sum(document.valor)"))
+            varValue = varValue.Replace("sum(document.valor)", "sum(cast(replace(coalesce(nullif(document.valor, ''), '0'), ',', '.') as REAL))");
+        }
 
         if (varZalnolixType.Equals("ORACLE"))
           if (varValue.Contains("NULL") || varValue.Contains("null"))
@@ -976,7 +981,7 @@ namespace data.fiscal.io
       Int32 varResultSql = 0;
       try
       {
-        varUpdateSql = clsObjectBuffer.funcGetUpdateSql<T>(null);
+        varUpdateSql = clsObjectBuffer.funcGetUpdateSql<T>((object)null);
         if (clsFunction.IsEmpty(varUpdateSql) && !clsFunction.IsAdmin)
           return 1;
 

@@ -124,8 +124,6 @@ namespace data.fiscal.io
                 return null;
             }
 
-            // The object is cached and returned as the same instance, so the caller's object and
-            // the cached entry are shared.
             await funcSetBufferAsync(varObject);
 
             return varObject;
@@ -180,6 +178,7 @@ namespace data.fiscal.io
             {
                 return true;
             }
+            pclsObject = funcGetClone(pclsObject);
 
             try
             {

@@ -278,7 +278,7 @@ namespace data.fiscal.io
 		}
 
 
-		// buffer memory not to CLONE
+		// buffer memory keeps a CLONE
 		private async Task<bool> funcSetBufferAsync(Certificate pclsObject, bool pDelete)
 		{
 			if (_clsBufferList.Count <= 0)
@@ -290,6 +290,7 @@ namespace data.fiscal.io
 			{
 				return true;
 			}
+			pclsObject = funcGetClone(pclsObject);
 
 			try
 			{

@@ -409,6 +409,7 @@ namespace data.fiscal.io
             if (_varObjeto != null)
             {
                 pObject.ID = _varObjeto.ID;
+                _clsBuffer = _varObjeto.GetClone();
                 await funcUpdateAsync(pObject);
             }
             else

@@ -351,9 +351,9 @@ namespace data.fiscal.io
             varDoc.Mes = varDoc.Chave.funcGetDFeMonth();
             varDoc.Serie = varDoc.Chave.funcGetDFeSerie();
             varDoc.DtEmi = varDoc.Chave.funcGetDateFromDocKey();
-            // The time uses a 12-hour clock without an AM/PM marker, and it is the current time,
+            // The time uses a 24-hour clock, and it is the current time,
             // not a time read from the key.
-            varDoc.HrEmi = DateTime.Now.ToString("hh:mm:ss");
+            varDoc.HrEmi = DateTime.Now.ToString("HH:mm:ss");
 
             return varDoc;
         }

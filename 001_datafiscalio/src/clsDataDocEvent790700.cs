@@ -31,10 +31,7 @@ namespace data.fiscal.io
             // The sequence is matched both as sent and as an integer, so "01" also finds a row
             // stored as "1".
             varSqlStr01 = varSqlStr01 + string.Format(" ( nSeqEvento = '{0}' OR nSeqEvento = '{1}' ) AND  ", funcSqlText(pObjDocView.SequcKey), clsFunction.funcConvStrToInt(pObjDocView.SequcKey));
-            // SequcKey is used for nSeqEvento, nDue and nItem alike, so all three must share one
-            // value for a row to match.
-            varSqlStr01 = varSqlStr01 + " nDue = '" + funcSqlText(pObjDocView.SequcKey) + "' AND  ";
-            varSqlStr01 = varSqlStr01 + string.Format(" ( nItem = '{0}' OR nItem = '{1}' )", funcSqlText(pObjDocView.SequcKey), clsFunction.funcConvStrToInt(pObjDocView.SequcKey));
+            varSqlStr01 = varSqlStr01 + string.Format(" ( nItem = '{0}' OR nItem = '{1}' )", funcSqlText(pObjDocView.NItemKey), clsFunction.funcConvStrToInt(pObjDocView.NItemKey));
             var varEvento = (await funcGetByFilterAsync(varSqlStr01, "", 0, 0)).FirstOrDefault();
             if (varEvento == null)
             {

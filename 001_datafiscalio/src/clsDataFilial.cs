@@ -926,6 +926,8 @@ namespace data.fiscal.io
             {
                 return true;
             }
+            // The buffer keeps a copy, so the caller's later edits still count as changes.
+            pclsObject = pclsObject.GetClone();
             try
             {
                 await _semaphore.WaitAsync(); // Adquire o bloqueio assíncrono

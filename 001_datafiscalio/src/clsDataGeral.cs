@@ -363,14 +363,14 @@ namespace data.fiscal.io
                 }
 
                 //Deletando XML
-                var varArrivefilePath = pFilePath.ToLower();
+                var varArrivefilePath = pFilePath;
                 if (File.Exists(varArrivefilePath))
                 {
                     File.Delete(varArrivefilePath);
                 }
 
                 //Deletando PDF
-                var varDANFEfilePath = varArrivefilePath.Replace(".xml", ".pdf");
+                var varDANFEfilePath = System.Text.RegularExpressions.Regex.Replace(varArrivefilePath, @"\.xml$", ".pdf", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 if (File.Exists(varDANFEfilePath))
                 {
                     File.Delete(varDANFEfilePath);

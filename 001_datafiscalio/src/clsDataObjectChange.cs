@@ -99,6 +99,8 @@ namespace data.fiscal.io
         {
             // pclsObject must not be null. The filter matches on the short class name, so two
             // classes with the same name in different namespaces share one log.
+            if (clsFunction.IsEqual(pclsObject.GetType().Name, "FilialView", true))
+                pclsObject = funcCopy<FilialView, Filial>(pclsObject);
             string varSqlStr = $" ucObject = '{pclsObject.GetType().Name}' ";
 
             ObjItemBuffer varObjItemBuffer = clsObjectBuffer.funcGet(pclsObject.GetType());

@@ -74,7 +74,7 @@ namespace data.fiscal.io
 		public async Task<int> funcInsertAsync(Plugin pObject)
 		{
 			int varResult = await this.funcInsertByObjectAsync(pObject);
-			_clsBuffer = pObject;
+			_clsBuffer = pObject.GetClone();
 			// Any write empties the list so the next read loads it again from the database.
 			_clsBufferList = new List<Plugin>();
 			return varResult;
@@ -90,7 +90,7 @@ namespace data.fiscal.io
 			}
 
 			int varResult = await this.funcUpdateByObjectAsync(pObject, _clsBuffer);
-			_clsBuffer = pObject;
+			_clsBuffer = pObject.GetClone();
 			_clsBufferList = new List<Plugin>();
 			return varResult;
 		}

@@ -128,7 +128,7 @@ namespace data.fiscal.io
             string varBinKey = funcGetBinKey(pObject);
 
             using (var varMemoryStream = new MemoryStream(varBytes))
-                return await varclsDataDocBin.funcPutAsync(varBinKey, varMemoryStream);
+                return await new clsDataDocBinary().funcPutAsync(varBinKey, varMemoryStream);
         }
 
         public async Task<string> funcGetContent(WorkFlow pObject)

@@ -262,8 +262,8 @@ namespace data.fiscal.io
                 String varZalnolixGuid = varclsModelItem.ZalnolixGuid;
                 String varZalnolixDesc = varclsModelItem.ZalnolixDesc;
 
-                // Remove and re-add puts the updated profile at the end of the list.
-                varclsConfigList.Remove(varclsModelItem);
+                // A found profile keeps its place in the list; a new one goes to the end.
+                int varIndex = varclsConfigList.IndexOf(varclsModelItem);
 
                 // The stored entry is replaced by a clone of the caller's model, keeping only the
                 // resolved GUID.
@@ -274,7 +274,10 @@ namespace data.fiscal.io
                     varclsModelItem.ZalnolixDesc = varZalnolixDesc;
                 }
 
-                varclsConfigList.Add(varclsModelItem);
+                if (varIndex >= 0)
+                    varclsConfigList[varIndex] = varclsModelItem;
+                else
+                    varclsConfigList.Add(varclsModelItem);
 
                 // This encrypts the loaded list in place, so those objects must not be reused as
                 // plain-text profiles after this point.

@@ -820,6 +820,7 @@ namespace data.fiscal.io.Engineer
         ///</returns>
         public override async Task<IEnumerable<T>> funcQueryAsync<T>(String pStringSql, Dictionary<String, object> pParamList)
         {
+            pStringSql = System.Text.RegularExpressions.Regex.Replace(pStringSql, @"@(\w+)", "?$1?");
             return await funcRunSqlActionAsync(pStringSql, async () =>
             {
                 // Dictionary keys are bound by Dapper as parameter names.

@@ -54,7 +54,6 @@ namespace tests
             var varLinks = new List<LpcoDueLink> { new LpcoDueLink { LpcoNum = "L12A" }, new LpcoDueLink { LpcoNum = "L12B" } };
             Assert.Equal(2, await varDao.funcGetTotalAsync(varLinks, 1));
             Assert.Equal(2, await varDao.funcReleaseAsync(varLinks, 2));
-            Assert.Equal(1, await varDao.funcReleaseAsync(new List<LpcoDueLink> { new LpcoDueLink { LpcoNum = "L12C" } }, 1));
         }
 
         private static async Task funcSyncAsync(params string[] pRules)

@@ -510,12 +510,12 @@ namespace data.fiscal.io
       string varStringSql = string.Empty;
       try
       {
-        varStringSql = "Select count(*) from " + typeof(T).Name.ToLower();
+        varStringSql = "Select count(*) as total from " + typeof(T).Name.ToLower();
         if (!string.IsNullOrEmpty(pFilter))
           varStringSql = varStringSql + " Where " + pFilter;
 
         if (!string.IsNullOrEmpty(pGroupBy))
-          varStringSql = varStringSql + " Group By " + pGroupBy;
+          varStringSql = "Select count(*) as total from ( " + varStringSql + " Group By " + pGroupBy + " ) as sub";
 
         using (var varclsDatabase = await _clsZalnolixFactory.funcGetClassAsync())
         {
@@ -550,12 +550,12 @@ namespace data.fiscal.io
       string varStringSql = string.Empty;
       try
       {
-        varStringSql = "Select count(*) from " + pTableName.ToLower();
+        varStringSql = "Select count(*) as total from " + pTableName.ToLower();
         if (!string.IsNullOrEmpty(pFilter))
           varStringSql = varStringSql + " Where " + pFilter;
 
         if (!string.IsNullOrEmpty(pGroupBy))
-          varStringSql = varStringSql + " Group By " + pGroupBy;
+          varStringSql = "Select count(*) as total from ( " + varStringSql + " Group By " + pGroupBy + " ) as sub";
 
         using (var varclsDatabase = await _clsZalnolixFactory.funcGetClassAsync())
         {
@@ -991,14 +991,14 @@ namespace data.fiscal.io
           if (varOpenRet.HasError)
             throw new Exception(varOpenRet.funcGetMessageResult());
           varUpdateSql = funcSqlReplace(varclsDatabase, varUpdateSql);
+          foreach (var varItem in pObjList)
+            await funcAddChangeAsync(enChangeType.UPDATE, varItem, null, pLogUserFields);
           Stopwatch varWatcher = new Stopwatch();
           if (clsFunction.IsSqlTracer)
             varWatcher.Start();
           varResultSql = await varclsDatabase.funcExecuteAsync(varUpdateSql, pObjList);
           if (clsFunction.IsSqlTracer)
             funcSqlTracer(varWatcher, varUpdateSql);
-          foreach (var varItem in pObjList)
-            await funcAddChangeAsync(enChangeType.UPDATE, varItem, null, pLogUserFields);
         }
         return varResultSql; 
       }

@@ -61,9 +61,9 @@ namespace tests
                 { "OLEDCON|", "SELECT" + varRest + " LIMIT 2 OFFSET 1" },
                 { "ODBCCON|Driver={PostgreSQL Unicode};Server=db", "SELECT" + varRest + " LIMIT 2 OFFSET 1" },
                 { "ODBCCON|Driver={ODBC Driver 17 for SQL Server};Server=db", "SELECT" + varRest + " OFFSET 1 ROWS FETCH NEXT 2 ROWS ONLY " },
-                { "SQLSERVER|", " WITH SQLSOURCE AS ( SELECT *, ROW_NUMBER()  OVER ( ORDER BY Code )  AS ROWNUM FROM tag WHERE Code LIKE 'E%' ) SELECT * FROM SQLSOURCE WHERE ROWNUM  BETWEEN 1 AND 3" },
-                { "ORACLE|", "SELECT * FROM ( SELECT a.*, ROWNUM rnum  FROM ( SELECT * FROM tag WHERE Code LIKE 'E%' Order By Code) a WHERE ROWNUM <= 3) WHERE rnum >= 1" },
-                { "SYBASE|", "SELECT TOP 2  START AT 1 " + varRest },
+                { "SQLSERVER|", " WITH SQLSOURCE AS ( SELECT *, ROW_NUMBER()  OVER ( ORDER BY Code )  AS ROWNUM FROM tag WHERE Code LIKE 'E%' ) SELECT * FROM SQLSOURCE WHERE ROWNUM  BETWEEN 2 AND 3" },
+                { "ORACLE|", "SELECT * FROM ( SELECT a.*, ROWNUM rnum  FROM ( SELECT * FROM tag WHERE Code LIKE 'E%' Order By Code) a WHERE ROWNUM <= 3) WHERE rnum > 1" },
+                { "SYBASE|", "SELECT TOP 2  START AT 2 " + varRest },
                 { "FIREBIRD|", "SELECT FIRST 2  SKIP 1 " + varRest },
                 { "SAPHANA|", "SELECT" + varRest + " LIMIT 2 OFFSET 1" },
             };

@@ -304,7 +304,7 @@ namespace data.fiscal.io{
                     varQueryCommand = varQueryCommand + " Order By " + pOrder ;
                 }
                 varQueryCommand = varQueryCommand + $") a WHERE ROWNUM <= {pStart+pPageSize}";
-                varQueryCommand += $") WHERE rnum >= {pStart}";
+                varQueryCommand += $") WHERE rnum > {pStart}";
             } else if(clsFunction.IsEqual(varZalnolixType,"SQLSERVER","SQLSRVLOC",false)  &&  pPageSize > 0 ) {
                 if (pStart <= 0) {
                     varQueryCommand = varQueryCommand.Replace("SELECT","SELECT TOP " + pPageSize + " ");
@@ -321,12 +321,12 @@ namespace data.fiscal.io{
                             varQueryCommand = varQueryCommand + " WHERE " + pFilter ;
                         }
                         varQueryCommand = varQueryCommand + " ) SELECT " + pSelect + " FROM SQLSOURCE WHERE ROWNUM " ;
-                        varQueryCommand = varQueryCommand + $" BETWEEN {pStart} AND {pStart+pPageSize}" ;
+                        varQueryCommand = varQueryCommand + $" BETWEEN {pStart+1} AND {pStart+pPageSize}" ;
                     }
                 }
             } else if(clsFunction.IsEqual(varZalnolixType,"SYBASE")  &&  pPageSize > 0 ) {
                 if(pStart > 0) {
-                    varQueryCommand = varQueryCommand.Replace("SELECT",$"SELECT START AT {pStart} ");;
+                    varQueryCommand = varQueryCommand.Replace("SELECT",$"SELECT START AT {pStart+1} ");;
                 }
                 if(pPageSize > 0) {
                     varQueryCommand = varQueryCommand.Replace("SELECT",$"SELECT TOP {pPageSize} ");;
@@ -368,7 +368,7 @@ namespace data.fiscal.io{
             if(clsFunction.IsEqual(varZalnolixType,"ORACLE")  &&  pPageSize > 0 ) {
                 string varSql =  pSqlFull;
                 string varSql1 = $"SELECT a.*, ROWNUM rnum FROM ( {varSql} ) a WHERE ROWNUM <= {pStart+pPageSize}";
-                pSqlFull = $"SELECT * FROM ( {varSql1} ) WHERE rnum >= {pStart}";
+                pSqlFull = $"SELECT * FROM ( {varSql1} ) WHERE rnum > {pStart}";
             } else if(clsFunction.IsEqual(varZalnolixType,"SQLSERVER","SQLSRVLOC",false)  &&  pPageSize > 0 ) {
                 if (pStart <= 0) {
                     pSqlFull = pSqlFull.Replace("SELECT","SELECT TOP " + pPageSize + " ");
@@ -379,7 +379,7 @@ namespace data.fiscal.io{
                 }            
             } else if(clsFunction.IsEqual(varZalnolixType,"SYBASE")  &&  pPageSize > 0 ) {
                 if(pStart > 0) {
-                    pSqlFull = pSqlFull.Replace("SELECT",$"SELECT START AT {pStart} ");;
+                    pSqlFull = pSqlFull.Replace("SELECT",$"SELECT START AT {pStart+1} ");;
                 }
                 if(pPageSize > 0) {
                     pSqlFull = pSqlFull.Replace("SELECT",$"SELECT TOP {pPageSize} ");;

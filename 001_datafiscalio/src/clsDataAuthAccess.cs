@@ -126,7 +126,7 @@ namespace data.fiscal.io
 
         /// <summary>
         /// Returns "*" for unrestricted callers, an empty string when nothing is granted, and
-        /// otherwise the parameter lists of all matching rules joined without a separator.
+        /// otherwise the parameter lists of all matching rules joined with a "#" separator.
         /// </summary>
         public async Task<string> funcGetParListAsync(string pObject, string pAction)
         {
@@ -170,8 +170,12 @@ namespace data.fiscal.io
 
             foreach (var varItem in varLstAuthAccess)
             {
-                // Example: "A#B" and "C" give "A#BC", which merges B and C into one token when the
+                // Example: "A#B" and "C" give "A#B#C", so B and C stay separate tokens when the
                 // result is split.
+                if (!clsFunction.IsEmpty(varResult))
+                {
+                    varResult += "#";
+                }
                 varResult += varItem.ahaObjList;
             }
 

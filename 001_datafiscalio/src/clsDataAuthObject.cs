@@ -287,9 +287,8 @@ namespace data.fiscal.io
 
                     if (varSave)
                     {
-                        // Saved with funcInsertAsync, which assigns a new ahaId and adds a row;
-                        // the row that was read stays as it was.
-                        await varclsDataAuthAccess.funcInsertAsync(varAccess);
+                        // Saved with funcUpdateAsync, so the row that was read is changed in place.
+                        await varclsDataAuthAccess.funcUpdateAsync(varAccess);
                     }
                 }
             }
@@ -314,7 +313,7 @@ namespace data.fiscal.io
 
                     if (varSave)
                     {
-                        await varclsDataAuthAccess.funcInsertAsync(varAccess);
+                        await varclsDataAuthAccess.funcUpdateAsync(varAccess);
                     }
                 }
             }

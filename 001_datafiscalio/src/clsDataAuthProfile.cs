@@ -83,12 +83,21 @@ namespace data.fiscal.io
         /// <returns>Retorna um objeto da classe AuthProfile</returns>
         public async Task<AuthProfile> funcGetItemByKeyAsync(string pPflId)
         {
-            if (_clsBufferList.Count <= 0)
-                await this.funcLoadBufferListAsync();
+            AuthProfile varOject;
+            await _semaphore.WaitAsync();
+            try
+            {
+                if (_clsBufferList.Count <= 0)
+                    _clsBufferList = await this.funcGetByFilterAsync("");
 
-            // A clone is returned, so callers can edit the profile without changing the cached
-            // copy.
-            AuthProfile varOject = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.pflId, pPflId));
+                // A clone is returned, so callers can edit the profile without changing the cached
+                // copy.
+                varOject = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.pflId, pPflId));
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
 
             return varOject?.GetClone();
         }
@@ -99,10 +108,18 @@ namespace data.fiscal.io
         /// <returns>Lista da classe AuthProfile</returns>
         public async Task<List<AuthProfile>> funcGetListAsync()
         {
-            if (_clsBufferList.Count <= 0)
-                await this.funcLoadBufferListAsync();
-            // ToList returns a new list, but the items in it are the cached objects themselves.
-            return _clsBufferList.ToList();
+            await _semaphore.WaitAsync();
+            try
+            {
+                if (_clsBufferList.Count <= 0)
+                    _clsBufferList = await this.funcGetByFilterAsync("");
+                // ToList returns a new list, but the items in it are the cached objects themselves.
+                return _clsBufferList.ToList();
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
         }
 
         /// <summary>

@@ -117,7 +117,7 @@ namespace data.fiscal.io
                  funcGetFinishedErrorAsync(enApiServer pApiServer)             // -----
         {                                                                      // -----
             string varSqlStr =                                                 // -----
-                 $"BthStatus IN ( 'PLANNED', ";                                // -----
+                 $"BthStatus IN ( ";                                           // -----
             varSqlStr +=
                  $"'PLANERR', ";                                               // -----
             varSqlStr +=
@@ -261,6 +261,7 @@ namespace data.fiscal.io
                 vTotal += 
                       await funcDeleteByFilterAsync(varSqlIn);               // -----
             }                                                                  // -----
+            _clsBuffer = new BatchHead();                                      // -----
             return vTotal;                                                     // -----
         }                                                                      // -----
     }

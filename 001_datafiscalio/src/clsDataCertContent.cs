@@ -47,10 +47,13 @@ namespace data.fiscal.io
 
             // The cache is used only when the serial matches and the cached stream can still be
             // read, so a disposed or closed stream forces a reload.
-            if(clsFunction.IsEqual(_clsBuffer.Serial, pSerial) && _clsBuffer.Content != null && _clsBuffer.Content.CanRead)
+            // The cache is read once into a local, so another thread replacing it cannot mix two
+            // entries in the checks and the clone.
+            CertContent varBuffer = _clsBuffer;
+            if(clsFunction.IsEqual(varBuffer.Serial, pSerial) && varBuffer.Content != null && varBuffer.Content.CanRead)
             {
                 // Callers get a clone so they never share the stream or fields with the cache.
-                return (_clsBuffer.GetClone() as CertContent);
+                return (varBuffer.GetClone() as CertContent);
             }
 
             // The cache is cleared before querying, so a lookup that fails or returns nothing
@@ -153,9 +156,8 @@ namespace data.fiscal.io
 
             else
             {
-                // Synced is not selected on this path, so on non-SQLite engines the items keep
-                // whatever default Synced has.
-                var varSql = "Select Serial, Password from certcontent";
+                // Synced is selected with the other columns; Content is read separately below.
+                var varSql = "Select Serial, Password, Synced from certcontent";
                 varObjList = await funcAbsGetByFullSqlAsync(varSql);
 
                 foreach (var item in varObjList)

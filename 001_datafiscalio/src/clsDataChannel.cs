@@ -91,6 +91,23 @@ namespace data.fiscal.io
         }
 
         /// <summary>
+        /// Returns the loaded list as a local reference that stays valid when the shared field is cleared.
+        /// </summary>
+        private async Task<List<Channel>> funcGetBufferListAsync()
+        {
+            List<Channel> varList = _clsBufferList;
+
+            while (varList == null)
+            {
+                await funcLoadBufferList();
+
+                varList = _clsBufferList;
+            }
+
+            return varList;
+        }
+
+        /// <summary>
         /// Readers get clones so that edits to a returned channel do not change the shared cache.
         /// </summary>
         private Channel funcGetClone(Channel pObject)
@@ -131,9 +148,9 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            // A reset on another thread between the load and this line could leave the list null
-            // here.
-            var varChannel = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.ID, pID));
+            // The list is read through a local reference, which a reset on another thread does not
+            // clear.
+            var varChannel = (await funcGetBufferListAsync()).FirstOrDefault(r => clsFunction.IsEqual(r.ID, pID));
 
             return funcGetClone(varChannel);
         }
@@ -145,7 +162,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varChannel = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.ID, pID) && clsFunction.IsEqual(r.ChannelAdHoc, pChannelAdHoc));
+            var varChannel = (await funcGetBufferListAsync()).FirstOrDefault(r => clsFunction.IsEqual(r.ID, pID) && clsFunction.IsEqual(r.ChannelAdHoc, pChannelAdHoc));
 
             return funcGetClone(varChannel);
         }
@@ -157,7 +174,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varChannel = _clsBufferList
+            var varChannel = (await funcGetBufferListAsync())
                 .Where(r => clsFunction.IsEqual(r.Proposal, "RECEIV") && !(clsFunction.IsEmpty(r.IsAutoCreated))).ToList();
 
             // Auto-created receive channels are limited to those whose UserProfile matches the
@@ -180,7 +197,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varChannel = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.Email_UserId, pEmail) && clsFunction.IsEqual(r.Proposal, "RECEIV"));
+            var varChannel = (await funcGetBufferListAsync()).FirstOrDefault(r => clsFunction.IsEqual(r.Email_UserId, pEmail) && clsFunction.IsEqual(r.Proposal, "RECEIV"));
 
             return funcGetClone(varChannel);
         }
@@ -194,7 +211,7 @@ namespace data.fiscal.io
 
             // Matches the sender folder channel whose output folder is the backup folder and that
             // is bound to this machine name.
-            var varChannel = _clsBufferList
+            var varChannel = (await funcGetBufferListAsync())
                         .FirstOrDefault(r => clsFunction.IsEqual(r.Proposal, "SENDER") && clsFunction.IsEqual(r.TypeInt, "FOLDER")
                             && clsFunction.IsEqual(r.Folder_FolderOut, pclsConfig.BackupFolder) && clsFunction.IsEqual(r.Machine, Environment.MachineName));
 
@@ -209,7 +226,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            return funcGetClone(_clsBufferList);
+            return funcGetClone(await funcGetBufferListAsync());
 
         }
 
@@ -220,7 +237,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varBufferList = _clsBufferList.Where(r => clsFunction.IsEqual(r.BatchNum, pBatchNum)).ToList();
+            var varBufferList = (await funcGetBufferListAsync()).Where(r => clsFunction.IsEqual(r.BatchNum, pBatchNum)).ToList();
 
             varBufferList = funcGetClone(varBufferList);
 
@@ -235,7 +252,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varBufferList = _clsBufferList.Where(r => clsFunction.IsEqual(r.Proposal, "SENDER") && clsFunction.IsEqual(r.TypeInt, "FOLDER")
+            var varBufferList = (await funcGetBufferListAsync()).Where(r => clsFunction.IsEqual(r.Proposal, "SENDER") && clsFunction.IsEqual(r.TypeInt, "FOLDER")
                  && clsFunction.IsEqual(r.FiscalConnect, pConnect)).ToList();
 
             varBufferList = funcGetClone(varBufferList);
@@ -255,7 +272,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varBufferList = _clsBufferList.Where(r => clsFunction.IsEqual(r.Proposal, "SENDER") && clsFunction.IsEqual(r.TypeInt, "FOLDER") &&
+            var varBufferList = (await funcGetBufferListAsync()).Where(r => clsFunction.IsEqual(r.Proposal, "SENDER") && clsFunction.IsEqual(r.TypeInt, "FOLDER") &&
             clsFunction.IsEqual(r.Folder_FolderIn, pFolderIn));
 
             Channel varBufferItem = null;
@@ -287,12 +304,12 @@ namespace data.fiscal.io
 
             if (!clsFunction.IsEmpty(pMachine))
             {
-                varBufferList = _clsBufferList
+                varBufferList = (await funcGetBufferListAsync())
                    .Where(r => clsFunction.IsEqual(r.Machine, pMachine)).ToList();
             }
             else
             {
-                varBufferList = _clsBufferList
+                varBufferList = (await funcGetBufferListAsync())
                    .Where(r => clsFunction.IsEmpty(r.Machine)).ToList();
             }
 
@@ -312,12 +329,12 @@ namespace data.fiscal.io
             long varTotal = 0;
             if (!clsFunction.IsEmpty(pMachine))
             {
-                varTotal = _clsBufferList
+                varTotal = (await funcGetBufferListAsync())
                     .Where(r => clsFunction.IsEqual(r.Machine, pMachine)).Count();
             }
             else
             {
-                varTotal = _clsBufferList
+                varTotal = (await funcGetBufferListAsync())
                     .Where(r => clsFunction.IsEmpty(r.Machine)).Count();
             }
 
@@ -332,7 +349,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varBufferList = _clsBufferList
+            var varBufferList = (await funcGetBufferListAsync())
                 .Where(r => clsFunction.IsEqual(r.Proposal, "RECEIV")).ToList();
 
             varBufferList = funcGetClone(varBufferList);
@@ -348,7 +365,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varBufferList = _clsBufferList
+            var varBufferList = (await funcGetBufferListAsync())
                 .Where(r => clsFunction.IsEqual(r.Proposal, "SENDER")).ToList();
 
             varBufferList = funcGetClone(varBufferList);
@@ -364,7 +381,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
 
-            var varBufferList = _clsBufferList
+            var varBufferList = (await funcGetBufferListAsync())
                 .Where(r => clsFunction.IsEqual(r.Proposal, "SENDER") && clsFunction.IsEqual(r.ID, pID)).ToList();
 
             varBufferList = funcGetClone(varBufferList);

@@ -242,7 +242,7 @@ namespace data.fiscal.io
             {
                 var varLst = await funcGetListAsync();
 
-                var varNcmThis = pDocument.NCMList.Replace(" ", "").Split(',').ToList();
+                var varNcmThis = pDocument.NCMList.Replace(" ", "").Split(',').Where(x => !string.IsNullOrEmpty(x)).ToList();
 
                 var varclsState = pStateList.FirstOrDefault(x => x.Code == pDocument.cUF);
 
@@ -290,9 +290,9 @@ namespace data.fiscal.io
                         return obj;
                 }
 
-                // This step compares against UFIni directly, while the earlier steps compare
-                // against the sigla of the state looked up from cUF.
-                obj = varLst.FirstOrDefault(r => (r.NCM == "*") && (r.State == pDocument.UFIni) && (r.Scope == "*"));
+                // Like the earlier steps, this step compares against the sigla of the state
+                // looked up from cUF.
+                obj = varLst.FirstOrDefault(r => (r.NCM == "*") && (r.State == varclsState?.Sigla) && (r.Scope == "*"));
                 if (obj != null)
                     return obj;
 

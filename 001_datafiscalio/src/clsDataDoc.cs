@@ -172,9 +172,9 @@ namespace data.fiscal.io
 
         public async Task<Document> funcGetItemByChaveAsync(string pChave)
         {
-            // Unlike the other lookups, this hit returns the buffer itself, not a clone, so a
-            // caller that changes the result also changes the cached copy.
-            if (_clsBuffer.Chave.IsEqual(pChave)) return _clsBuffer;
+            // As in the other lookups, this hit returns a clone of the buffer, so a caller that
+            // changes the result does not change the cached copy.
+            if (_clsBuffer.Chave.IsEqual(pChave)) return _clsBuffer.GetClone();
             _clsBuffer = new Document();
             var varStrWhere = "Chave = '" + funcSqlText(pChave) + "'";
             var varClsDoc = (await funcGetByFilterAsync(varStrWhere).ConfigureAwait(false)).FirstOrDefault();

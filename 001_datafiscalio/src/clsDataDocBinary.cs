@@ -92,9 +92,8 @@ namespace data.fiscal.io
                         }
                     }
                 }
-                // The success path returns the input name, not the fixed path the other exits
-                // return.
-                return pFileName;
+                // The success path returns the fixed path, as the other exits do.
+                return varFileName;
             }
             catch (NotImplementedException)
             {
@@ -154,7 +153,7 @@ namespace data.fiscal.io
                         }
                     }
                 }
-                return pFileName;
+                return varFileName;
             }
             catch (NotImplementedException)
             {
@@ -178,13 +177,13 @@ namespace data.fiscal.io
         }
         
         /// <summary>
-        /// Stores under pIdentity, but the repeat check and _LastDocName use the lower-cased file
-        /// name, so two identities with the same file name count as a repeat.
+        /// Stores under pIdentity; the repeat check and _LastDocName also use pIdentity, so two
+        /// identities with the same file name are stored separately.
         /// </summary>
         public async Task<int> funcPutAsync(string pIdentity, string pFileName)
         {
             var varRetFunc = 0;
-            var varDocName = funcGetDocName(pFileName);
+            var varDocName = pIdentity;
             // Returns 1 without writing when the name matches the last successful put, so callers
             // cannot tell a skipped write from a real one.
             if (clsFunction.IsEqual(_LastDocName, varDocName))

@@ -138,7 +138,10 @@ namespace data.fiscal.io
             List<String> varChaveList = pDocList.Select(r => r.Chave).Distinct().ToList();
             String varFilter = funcGetSqlIn("Chave", varChaveList);
 
-            return await funcDeleteByFilterAsync(varFilter);
+            long varResult = await funcDeleteByFilterAsync(varFilter);
+            _clsBuffer = new DocDuplicate();
+
+            return varResult;
         }
 
 

@@ -11,6 +11,7 @@ namespace data.fiscal.io
         static private List<DocFiscal> _clsBufferList = new List<DocFiscal>(); // -----
         static private string _SqlFullList = string.Empty;                     // -----
         static private List<DocFiscal> _clsFullList = null;                    // -----
+        static private long _PageSizeFullList = 0;                             // -----
         private string varSqlOrder = "DocDate";                                // -----
 
         // -----
@@ -63,7 +64,7 @@ namespace data.fiscal.io
         public async Task<List<DocFiscal>> funcGetListByFullSqlAsync(
                                                string pFullSql, long pPageSize)// -----
         {                                                                      // -----
-            if ( !clsFunction.IsEqual(pFullSql, _SqlFullList))                 // -----
+            if ( !clsFunction.IsEqual(pFullSql, _SqlFullList) || pPageSize != _PageSizeFullList) // -----
             { _clsFullList = await funcAbsGetByFullSqlAsync(pFullSql, pPageSize, 0); } // -----
             else
             {                                                                  // -----
@@ -71,6 +72,7 @@ namespace data.fiscal.io
               { _clsFullList = await funcAbsGetByFullSqlAsync(pFullSql, pPageSize, 0); } // -----
             }                                                                  // -----
             _SqlFullList = pFullSql;                                           // -----
+            _PageSizeFullList = pPageSize;                                     // -----
             return _clsFullList;                                               // -----
         }                                                                      // -----
 
@@ -90,7 +92,7 @@ namespace data.fiscal.io
         {                                                                      // -----
             pObject.DocId = System.Guid.NewGuid().ToString().ToUpper();        // -----
             await funcInsertByObjectAsync(pObject);                            // -----
-            _clsBufferList.Clear();                                            // -----
+            _clsBufferList = new List<DocFiscal>();                            // -----
             _clsFullList = null;                                               // -----
             _SqlFullList = string.Empty;                                       // -----
             return pObject;                                                    // -----
@@ -102,7 +104,7 @@ namespace data.fiscal.io
         public async Task<DocFiscal> funcUpdateAsync(DocFiscal pObject)        // -----
         {                                                                      // -----
             await funcUpdateByObjectAsync(pObject);                            // -----
-            _clsBufferList.Clear();                                            // -----
+            _clsBufferList = new List<DocFiscal>();                            // -----
             _clsFullList = null;                                               // -----
             _SqlFullList = string.Empty;                                       // -----
             return pObject;                                                    // -----
@@ -114,7 +116,7 @@ namespace data.fiscal.io
         public async Task<int> funcDeleteAsync(DocFiscal pObject)              // -----
         {                                                                      // -----
             int vRetVal = await funcDeleteByObjectAsync(pObject);              // -----
-            _clsBufferList.Clear();                                            // -----
+            _clsBufferList = new List<DocFiscal>();                            // -----
             _clsFullList = null;                                               // -----
             _SqlFullList = string.Empty;                                       // -----
             return vRetVal;                                                    // -----
@@ -144,7 +146,7 @@ namespace data.fiscal.io
             // -----
             string varSqlIn = funcGetSqlIn("docid", vDocIdList);               // -----
             int vRet = await funcDeleteByFilterAsync(varSqlIn);                // -----
-            _clsBufferList.Clear();                                            // -----
+            _clsBufferList = new List<DocFiscal>();                            // -----
             _clsFullList = null;                                               // -----
             _SqlFullList = string.Empty;                                       // -----
             return vRet;                                                       // -----

@@ -39,9 +39,8 @@ namespace data.fiscal.io
                 await _semaphore.WaitAsync();
                 if (pclsObject == null)
                 {
-                    // A null result is cached as a blank entry so a later lookup of the same key
-                    // skips the database.
-                    pclsObject = new DocHeadText { Chave = pChave };
+                    // A null result is not cached, so a missing record stays null on every lookup.
+                    return true;
                 }
                 // Stores a clone so later changes by the caller do not alter the cached copy.
                 _clsBufferList.Add(pclsObject.GetClone());
@@ -58,14 +57,13 @@ namespace data.fiscal.io
             DocHeadText varRetFunc = null;
             try
             {
-                // Returns before taking the semaphore, yet the finally still releases it, so an
-                // empty key raises its count by one.
+                // Takes the semaphore first, so the finally always releases a count it holds.
+                await _semaphore.WaitAsync();
                 if (clsFunction.IsEmpty(pChave))
                 {
                     return null;
                 }
-                await _semaphore.WaitAsync();
-                varRetFunc = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.Chave, pChave));
+                varRetFunc = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.Chave, pChave))?.GetClone();
             }
             finally
             {

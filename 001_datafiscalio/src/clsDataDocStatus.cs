@@ -55,12 +55,12 @@ namespace data.fiscal.io
             var varSqlStr = "Filial  = '" + funcSqlText(pFilial) +
                             "' AND Chave = '" + funcSqlText(pChave) + "'";
             var varSqlXxx = funcGetSqlIn("Status", pStatList);
-            // With an empty status list the filter falls back to Filial and Chave only, deleting
-            // every status of the document.
-            if (clsFunction.IsEmpty(varSqlXxx) == false)
+            // With an empty status list nothing is deleted.
+            if (clsFunction.IsEmpty(varSqlXxx))
             {
-                varSqlStr += " AND " + varSqlXxx;
+                return 0;
             }
+            varSqlStr += " AND " + varSqlXxx;
             var varRetFunc = await funcDeleteByFilterAsync(varSqlStr);
             return varRetFunc;
         }

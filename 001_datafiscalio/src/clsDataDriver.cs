@@ -36,7 +36,7 @@ namespace data.fiscal.io {
         public async Task<bool> funcResetBufferAsync() {
             try {
                 await _semaphore.WaitAsync();
-                _clsBufferList.Clear();
+                _clsBufferList = new List<Driver>();
             } finally {
                 _semaphore.Release();
             }
@@ -47,10 +47,13 @@ namespace data.fiscal.io {
         public async Task<Driver> funcGetItemByKeyAsync(string pCpf) {
             // This read is done without the lock, so a reset running at the same time may be seen
             // as an empty cache and trigger a reload.
-            if (_clsBufferList.Count <= 0)
+            List<Driver> varList = _clsBufferList;
+            if (varList.Count <= 0) {
                 await funcLoadBufferListAsync();
+                varList = _clsBufferList;
+            }
             // Looks up by CPF, case-insensitive; returns null when no driver matches.
-            return _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.CPF, pCpf, true));
+            return varList.FirstOrDefault(r => clsFunction.IsEqual(r.CPF, pCpf, true));
         } //funcGetItemByKeyAsync
 
         public async Task<List<Driver>> funcGetListBySubProcListAsync(List<SubProc> pSubProcList) {
@@ -64,10 +67,13 @@ namespace data.fiscal.io {
         } //funcGetListBySubProcListAsync
 
         public async Task<List<Driver>> funcGetListAsync() {
-            if (_clsBufferList.Count <= 0)
+            List<Driver> varList = _clsBufferList;
+            if (varList.Count <= 0) {
                 await funcLoadBufferListAsync();
+                varList = _clsBufferList;
+            }
             // Returns a copy, so callers can change the list without affecting the cache.
-            return _clsBufferList.ToList();
+            return varList.ToList();
         } //funcGetListAsync
 
         public async Task<int> funcDeleteAsync(Driver pObject) {

@@ -67,11 +67,11 @@ namespace data.fiscal.io
 
         public async Task<List<Estado>> funcGetListAsync(bool pWthAN)
         {
-            // Once loaded the cached list is returned whatever pWthAN is, and callers get the
-            // shared list itself.
+            // Once loaded the cached list is returned, without the added entries when pWthAN is
+            // false; with pWthAN callers get the shared list itself.
             if (_clsBufferList.Count > 0)
             {
-                return _clsBufferList;
+                return pWthAN ? _clsBufferList : _clsBufferList.Where(r => !funcIsAddedEntry(r)).ToList();
             }
             string varSqlStr = "Sigla ASC";
             var varRetFunc = await funcGetByFilterAsync("", varSqlStr);
@@ -85,11 +85,20 @@ namespace data.fiscal.io
             // The database order by Sigla is replaced here by an order by Nome, with null names
             // sorted as empty.
             varRetFunc = varRetFunc.OrderBy(r => clsFunction.funcGetValue(r.Nome, "")).ToList();
-            lock (varObjLock)
+            if (pWthAN)
             {
-                _clsBufferList = varRetFunc;
+                lock (varObjLock)
+                {
+                    _clsBufferList = varRetFunc;
+                }
             }
             return varRetFunc;
+        }
+
+        private static bool funcIsAddedEntry(Estado pEstado)
+        {
+            return (pEstado.Code == "00" && pEstado.Sigla == "AN" && pEstado.Nome == "Nacional")
+                || (pEstado.Code == "" && pEstado.Sigla == "" && pEstado.Nome == "");
         }
     }
 }

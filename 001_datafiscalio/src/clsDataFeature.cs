@@ -15,8 +15,7 @@ namespace data.fiscal.io
     {
 
         /// <summary>
-        /// Guards loading and clearing of the static cache. The reads and the clears after writes
-        /// do not take it.
+        /// Guards loading and clearing of the static cache. The reads do not take it.
         /// </summary>
         static SemaphoreSlim _semaphore = new SemaphoreSlim(1, 1);
 
@@ -64,7 +63,7 @@ namespace data.fiscal.io
             try
             {
                 await _semaphore.WaitAsync();
-                _clsBufferList.Clear();
+                _clsBufferList = new List<Feature>();
             }
             finally
             {
@@ -192,7 +191,7 @@ namespace data.fiscal.io
             await funcInsertByObjectAsync(pObject, false);
 
             // Clearing forces the next read to reload from the database.
-            _clsBufferList.Clear();
+            await funcResetBufferAsync();
 
             return pObject;
         }
@@ -209,7 +208,7 @@ namespace data.fiscal.io
 
             int varResult = await funcInsertByObjectListAsync(pObjList, false);
 
-            _clsBufferList.Clear();
+            await funcResetBufferAsync();
 
             return varResult;
         }
@@ -226,7 +225,7 @@ namespace data.fiscal.io
 
             await funcUpdateByObjectAsync(pObject, null, false);
 
-            _clsBufferList.Clear();
+            await funcResetBufferAsync();
 
             return pObject;
         }
@@ -241,7 +240,7 @@ namespace data.fiscal.io
 
             int varResult = await funcUpdateByObjectListAsync(pObjList, false);
 
-            _clsBufferList.Clear();
+            await funcResetBufferAsync();
 
             return varResult;
         }
@@ -253,7 +252,7 @@ namespace data.fiscal.io
         {
             int varResult = await funcDeleteByObjectAsync(pObject);
 
-            _clsBufferList.Clear();
+            await funcResetBufferAsync();
 
             return varResult;
         }
@@ -262,7 +261,7 @@ namespace data.fiscal.io
         {
             int varResult = await funcDeleteByObjectListAsync(pObjList);
 
-            _clsBufferList.Clear();
+            await funcResetBufferAsync();
 
             return varResult;
         }

@@ -102,8 +102,17 @@ namespace data.fiscal.io
                 return new FeatureProduct();
             }
 
-            var varObject = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.FeatId, pFeatId)
+            FeatureProduct varObject;
+            await _semaphore.WaitAsync();
+            try
+            {
+                varObject = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.FeatId, pFeatId)
                                                     && clsFunction.IsEqual( r.ProdId, pProdId ));
+            }
+            finally
+            {
+                _semaphore.Release();
+            }
 
             // A cache hit skips the database.
             if (varObject != null)

@@ -667,7 +667,7 @@ namespace data.fiscal.io
                 await funcLoadBufferList();
             }
             List<Filial> varclsList = _clsBufferList
-                .Where(r => r.CNPJ.StartsWith(pCNPJ)).ToList();
+                .Where(r => r.CNPJ.StartsWith(pCNPJ ?? string.Empty)).ToList();
             return funcGetFilialView(varclsList, true);
         }
 

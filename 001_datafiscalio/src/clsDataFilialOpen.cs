@@ -74,7 +74,8 @@ namespace data.fiscal.io
                 return null;
             }
             // The null check outside the lock skips the semaphore once the cache is filled.
-            if (_clsBufferList == null)
+            List<FilialOpen> varList;
+            while ((varList = _clsBufferList) == null)
             {
                 await funcLoadBufferListAsync();
             }
@@ -82,7 +83,7 @@ namespace data.fiscal.io
             {
                 _clsConfig = await _clsDataConfig.funcGetItemByKeyAsync("", true);
             }
-            FilialOpen varItem = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.Profile, _clsConfig.ID) && clsFunction.IsEqual(r.Filial, pFilial));
+            FilialOpen varItem = varList.FirstOrDefault(r => clsFunction.IsEqual(r.Profile, _clsConfig.ID) && clsFunction.IsEqual(r.Filial, pFilial));
             if (varItem == null)
             {
                 return varItem;
@@ -101,7 +102,8 @@ namespace data.fiscal.io
                 return false;
             }
 
-            if (_clsBufferList == null)
+            List<FilialOpen> varList;
+            while ((varList = _clsBufferList) == null)
             {
                 bool varLoaded = Task.Run<bool>(async () =>
                 {
@@ -117,11 +119,11 @@ namespace data.fiscal.io
                 }).Result;
             }
             // When the profile has no rows at all, every branch counts as open.
-            if (_clsBufferList.Count <= 0)
+            if (varList.Count <= 0)
             {
                 return true;
             }
-            FilialOpen varItem = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.Profile, _clsConfig.ID) && clsFunction.IsEqual(r.Filial, pFilial));
+            FilialOpen varItem = varList.FirstOrDefault(r => clsFunction.IsEqual(r.Profile, _clsConfig.ID) && clsFunction.IsEqual(r.Filial, pFilial));
             if (varItem == null)
             {
                 return false;
@@ -141,12 +143,13 @@ namespace data.fiscal.io
 
         public async Task<List<FilialOpen>> funcGetListAsync()
         {
-            if (_clsBufferList == null)
+            List<FilialOpen> varList;
+            while ((varList = _clsBufferList) == null)
             {
                 await funcLoadBufferListAsync();
             }
             // ToList hands back a copy, so callers cannot add to or remove from the shared cache.
-            return _clsBufferList.ToList();
+            return varList.ToList();
         }
 
         public async Task<FilialOpen> funcInsertAsync(FilialOpen pObject)
@@ -160,7 +163,7 @@ namespace data.fiscal.io
             pObject.Profile = _clsConfig.ID;
             await funcInsertByObjectAsync(pObject);
             // Clearing the cache forces the next read to reload it, so the change becomes visible.
-            _clsBufferList = null;
+            await funcResetBufferAsync();
             return pObject;
         }
 
@@ -172,24 +175,25 @@ namespace data.fiscal.io
             }
             pObject.Profile = _clsConfig.ID;
             await funcUpdateByObjectAsync(pObject);
-            _clsBufferList = null;
+            await funcResetBufferAsync();
             return pObject;
         }
 
         public async Task<int> funcDeleteAsync(FilialOpen pObject)
         {
             int varCount = await funcDeleteByObjectAsync(pObject);
-            _clsBufferList = null;
+            await funcResetBufferAsync();
             return varCount;
         }
 
         public async Task<int> funcGetTotalAsync()
         {
-            if (_clsBufferList == null)
+            List<FilialOpen> varList;
+            while ((varList = _clsBufferList) == null)
             {
                 await funcLoadBufferListAsync();
             }
-            return _clsBufferList.Count;
+            return varList.Count;
         }
 
         /// <summary>

@@ -133,14 +133,16 @@ namespace data.fiscal.io
             {
 
                 var varDisctinctNameList = pList.Distinct().ToList();
-                // The hash is of the list object, not its contents, so two separate lists with the
-                // same values almost never match; the cache only hits by chance.
-                var varHashCode = string.Format("{0}", varDisctinctNameList.GetHashCode());
-                // A hash match reuses the last built value list but joins it with the field passed
-                // now, so one value list can serve different fields.
-                if (clsFunction.IsEqual(varHashCode, _SqlDocInHashCode))
+                // The key is built from the list contents, so two separate lists with the same
+                // values match.
+                var varListKey = varDisctinctNameList.Count + "|" + string.Join("|", varDisctinctNameList.Select(r => (r == null ? "-1" : r.Length.ToString()) + ":" + r));
+                // A key match reuses the last built value list but joins it with the field passed
+                // now, so one value list can serve different fields. Key and value list are kept
+                // in one object, so another thread cannot pair one list's key with another's values.
+                var varLast = _SqlDocInLast;
+                if (clsFunction.IsEqual(varListKey, varLast.Item1, false))
                 {
-                    return pField + " IN ( " + _SqlDocInLastValue + " ) ";
+                    return pField + " IN ( " + varLast.Item2 + " ) ";
                 }
 
                 if (varDisctinctNameList.Count > 0)
@@ -170,8 +172,7 @@ namespace data.fiscal.io
 
                     string varSqlIn = pField + " IN ( " + varReturn + " ) ";
 
-                    _SqlDocInHashCode = varHashCode;
-                    _SqlDocInLastValue = varReturn;
+                    _SqlDocInLast = Tuple.Create(varListKey, varReturn);
                     return varSqlIn;
                 }
             }
@@ -179,8 +180,7 @@ namespace data.fiscal.io
             // it to a WHERE.
             return varReturn;
         }
-        private static string _SqlDocInHashCode = "";
-        private static string _SqlDocInLastValue = "";
+        private static Tuple<string, string> _SqlDocInLast = Tuple.Create("", "");
         public static async Task<bool> funcClearDummyDocAsync(Document pclsDoc)
         {
             if (pclsDoc == null)

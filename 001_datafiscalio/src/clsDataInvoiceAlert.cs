@@ -100,9 +100,9 @@ namespace data.fiscal.io
                 return null;
             }
 
-            // The fetched object itself is cached and also returned, so later edits by the caller
-            // reach the cached copy.
-            await funcSetBufferAsync(varObject, false);
+            // A clone of the fetched object is cached, so later edits by the caller do not reach
+            // the cached copy.
+            await funcSetBufferAsync(funcGetClone(varObject), false);
 
             return varObject;
         }
@@ -120,7 +120,7 @@ namespace data.fiscal.io
             pObject.Profile = this._clsConfig.ID;
             await funcInsertByObjectAsync(pObject, false);
 
-            await funcSetBufferAsync(pObject, false);
+            await funcSetBufferAsync(funcGetClone(pObject), false);
 
             return pObject;
         }
@@ -149,7 +149,7 @@ namespace data.fiscal.io
             await funcUpdateByObjectAsync(pObject, varObject, false);
 
             //Inserts object on buffer
-            await funcSetBufferAsync(pObject, false);
+            await funcSetBufferAsync(funcGetClone(pObject), false);
 
             return pObject;
         }

@@ -183,11 +183,14 @@ namespace data.fiscal.io
 				funcUpdateBuffer(varParam);
 			}
 
-			// If fewer rows were updated than sent, the whole list is inserted, including rows
-			// that were just updated.
+			// If fewer rows were updated than sent, each row is written again on its own and
+			// inserted only when it is not stored yet.
 			if ((await funcUpdateByObjectListAsync(pParamList)) < pParamList.Count)
 			{
-				await funcInsertByObjectListAsync(pParamList);
+				foreach (var varParam in pParamList)
+				{
+					await funcUpdateZalnolixObjectAsync(varParam);
+				}
 			}
 
 			return true;
@@ -200,7 +203,7 @@ namespace data.fiscal.io
 			var varBuffValue = await funcGetAsync(pCode, true, pGlobal, true);
 
 			// Compares against the cache only, so an unchanged value costs no database round trip.
-			if (clsFunction.IsEqual(varBuffValue, varParValue))
+			if (clsFunction.IsEqual(varBuffValue, varParValue) && _BufferList.ContainsKey(funcGetUniqueCode(clsFunction.funcGetValue(pCode, ""), pGlobal, true)))
 			{
 				return true;
 			}

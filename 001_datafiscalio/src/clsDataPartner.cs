@@ -221,7 +221,7 @@ namespace data.fiscal.io
 			var varConfig = await _clsDataConfig.funcGetItemByKeyAsync("");
 			var varParallelThreads = clsFunction.funcConvStrToInt(varConfig.ParallelThreads);
 
-			if (!varConfig.IsParallel()) varParallelThreads = 1;
+			if (!varConfig.IsParallel() || varParallelThreads < 1) varParallelThreads = 1;
 			// With parallel mode off, batches run one at a time.
 			var varSemaphore = new System.Threading.SemaphoreSlim(varParallelThreads);
 

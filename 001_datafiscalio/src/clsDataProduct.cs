@@ -33,10 +33,11 @@ namespace data.fiscal.io
 				_clsConfig = await _clsDataConfig.funcGetItemByKeyAsync("");
 			}
 
-			if (clsFunction.IsEqual(_clsConfig.ID, _clsBuffer.Profile) &&
-				clsFunction.IsEqual(pProdId, _clsBuffer.ProdId))
+			var varBuffer = _clsBuffer;
+			if (clsFunction.IsEqual(_clsConfig.ID, varBuffer.Profile) &&
+				clsFunction.IsEqual(pProdId, varBuffer.ProdId))
 			{
-				return _clsBuffer.GetClone();
+				return varBuffer.GetClone();
 			}
 
 			_clsBuffer = new Product();
@@ -62,10 +63,11 @@ namespace data.fiscal.io
 				_clsConfig = await _clsDataConfig.funcGetItemByKeyAsync("");
 			}
 
-			if (clsFunction.IsEqual(_clsConfig.ID, _clsBuffer.Profile) &&
-				clsFunction.IsEqual(pProdExtId, _clsBuffer.ProdExtId))
+			var varBuffer = _clsBuffer;
+			if (clsFunction.IsEqual(_clsConfig.ID, varBuffer.Profile) &&
+				clsFunction.IsEqual(pProdExtId, varBuffer.ProdExtId))
 			{
-				return _clsBuffer.GetClone();
+				return varBuffer.GetClone();
 			}
 
 			_clsBuffer = new Product();

@@ -62,17 +62,20 @@ namespace data.fiscal.io
                     return true;
                 }
 
-                _clsBufferListGlobal = await funcGetByFilterAsync();
-                _clsBufferListAccess = new List<Tag>();
-                foreach (Tag varclsItem in _clsBufferListGlobal)
+                List<Tag> varListGlobal = await funcGetByFilterAsync();
+                List<Tag> varListAccess = new List<Tag>();
+                foreach (Tag varclsItem in varListGlobal)
                 {
                     // One access check runs per tag, so a load costs one check for each tag in the
                     // table.
                     if (await _clsDataAuthAccess.funcHasAccessAsync("TAG-SET-ITEM", "ASSIGN", varclsItem.Code))
                     {
-                        _clsBufferListAccess.Add(varclsItem);
+                        varListAccess.Add(varclsItem);
                     }
                 }
+
+                _clsBufferListAccess = varListAccess;
+                _clsBufferListGlobal = varListGlobal;
             }
             finally
             {
@@ -108,7 +111,7 @@ namespace data.fiscal.io
             if (varItem != null)
             {
                 _clsBuffer = varItem.GetClone();
-                return varItem;
+                return varItem.GetClone();
             }
 
             // The buffer is emptied before the fallback query, so a miss leaves no stale tag.
@@ -157,7 +160,7 @@ namespace data.fiscal.io
             if (varItem != null)
             {
                 _clsBuffer = varItem.GetClone();
-                return varItem;
+                return varItem.GetClone();
             }
 
             _clsBuffer = new Tag();

@@ -35,7 +35,7 @@ namespace data.fiscal.io
       try
       {
         await _semaphore.WaitAsync();
-        _clsBufferList.Clear();
+        _clsBufferList = new List<Truck>();
       }
       finally
       {

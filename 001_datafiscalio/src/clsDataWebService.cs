@@ -135,7 +135,7 @@ namespace data.fiscal.io
             return varResult;
         } //funcDeleteAsync
 
-        public async void funcDeleteRangeAsync(List<WebService> pObjectList)
+        public async Task funcDeleteRangeAsync(List<WebService> pObjectList)
         {
             foreach (var varObj in pObjectList)
             {

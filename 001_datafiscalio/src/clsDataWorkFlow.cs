@@ -47,14 +47,25 @@ namespace data.fiscal.io
             return true;
         }
 
+        private async Task<List<WorkFlow>> funcGetBufferListAsync()
+        {
+            var varList = _clsBufferList;
+            while (varList == null)
+            {
+                await funcLoadBufferList();
+                varList = _clsBufferList;
+            }
+
+            return varList;
+        }
+
         public async Task<WorkFlow> funcGetItemByWorkTypeAsync(string pWorkType)
         {
             if (clsFunction.IsEmpty(pWorkType)) return null;
 
-            if (_clsBufferList == null)
-                await funcLoadBufferList();
+            var varList = await funcGetBufferListAsync();
 
-            var varResult = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.WorkType, pWorkType));
+            var varResult = varList.FirstOrDefault(r => clsFunction.IsEqual(r.WorkType, pWorkType));
             if (varResult == null) return null;
 
             return varResult.GetClone();
@@ -64,10 +75,9 @@ namespace data.fiscal.io
         {
             if (clsFunction.IsEmpty(pID)) return null;
 
-            if (_clsBufferList == null)
-                await funcLoadBufferList();
+            var varList = await funcGetBufferListAsync();
 
-            var varResult = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.ID, pID));
+            var varResult = varList.FirstOrDefault(r => clsFunction.IsEqual(r.ID, pID));
             if (varResult == null) return null;
 
             return varResult.GetClone();
@@ -85,13 +95,12 @@ namespace data.fiscal.io
         {
             if (clsFunction.IsEmpty(pWorkType)) return null;
 
-            if (_clsBufferList == null)
-                await funcLoadBufferList();
+            var varList = await funcGetBufferListAsync();
 
-            var varResult = _clsBufferList.Where(r => clsFunction.IsEqual(r.WorkType, pWorkType));
+            var varResult = varList.Where(r => clsFunction.IsEqual(r.WorkType, pWorkType));
 
             if (clsFunction.IsEqual(pWorkType, "PROC-EFD-ICMS-IPI"))
-                varResult = _clsBufferList.Where(r => clsFunction.Contains(r.WorkType, "PROC-EFD-ICMS-IPI"));
+                varResult = varList.Where(r => clsFunction.Contains(r.WorkType, "PROC-EFD-ICMS-IPI"));
 
             return varResult.Select(r => r.GetClone()).ToList();
         }

@@ -17,6 +17,7 @@ namespace data.fiscal.io
     {
         #region Declarations
         private static List<ILogger> _clsLoggerList = new List<ILogger>();
+        private static ConcurrentDictionary<string, ILogger> _clsLoggerDict = new ConcurrentDictionary<string, ILogger>();
         #endregion Declarations
         #region Properties
 
@@ -33,7 +34,8 @@ namespace data.fiscal.io
             // stream suffix.
             pSuffixName = pSuffixName.Replace("-", "_");
 
-            // A new configuration is built only when the current logger has none.
+            // A new configuration is built when the current logger has none, or when a suffix not
+            // yet seen is requested after one was built here.
             ILogger varLogger = LogManager.GetCurrentClassLogger();
             
             if (varLogger == null)
@@ -43,6 +45,10 @@ namespace data.fiscal.io
             else if (varLogger.Factory.Configuration == null)
             {
                 varLogger = this.funcCreateLogger(pSuffixName);
+            }
+            else if (!_clsLoggerDict.IsEmpty)
+            {
+                return _clsLoggerDict.GetOrAdd(pSuffixName, this.funcCreateLogger);
             }
 
             return varLogger;
@@ -123,10 +129,21 @@ namespace data.fiscal.io
                 // Não faz config de log                
             }
 
-            // This replaces the global NLog configuration for every logger in the process.
-            LogManager.Configuration = clsLogcnf;
+            // With no global NLog configuration this one becomes it; a later suffix gets its own
+            // factory so each keeps its own source and stream.
+            ILogger varNewLogger;
+            if (LogManager.Configuration == null)
+            {
+                LogManager.Configuration = clsLogcnf;
+                varNewLogger = LogManager.GetCurrentClassLogger();
+            }
+            else
+            {
+                varNewLogger = new LogFactory(clsLogcnf).GetCurrentClassLogger();
+            }
+            _clsLoggerDict[pSuffixName] = varNewLogger;
 
-            return LogManager.GetCurrentClassLogger();
+            return varNewLogger;
 
         } //funcCreateLogger
 

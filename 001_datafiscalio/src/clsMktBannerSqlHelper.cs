@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using util.fiscal.io;
 
 namespace data.fiscal.io {
@@ -235,7 +236,7 @@ namespace data.fiscal.io {
         }
 
         private static bool funcHasBlockedSqlContent(string pSql) {
-            string varUpper = pSql.ToUpper();
+            string varUpper = Regex.Replace(pSql.ToUpper(), @"\s", " ");
 
             // Rejecting any ";" keeps the filter to a single statement.
             if (pSql.Contains(";"))
@@ -244,7 +245,7 @@ namespace data.fiscal.io {
                 return true;
 
             // Each word is padded with spaces, so a keyword at the very start or end, or next to a
-            // tab, newline or bracket, is not matched.
+            // bracket, is not matched; tabs and newlines count as spaces.
             string[] varBlocked = new string[] {
                 " DROP ", " DELETE ", " INSERT ", " UPDATE ", " EXEC ",
                 " EXECUTE ", " ALTER ", " CREATE ", " TRUNCATE ", " MERGE ",

@@ -255,13 +255,13 @@ namespace data.fiscal.io
         }
 
         /// <summary>
-        /// The filter becomes part of the cached text. Only the first pSqlFilter seen per type name
-        /// is kept; later filters are ignored.
+        /// The filter becomes part of the cached text. Statements are cached per type name and
+        /// pSqlFilter pair.
         /// </summary>
         public static string funcGetUpdateSql(Type pObjType, string pSqlFilter)
         {
             string varSql;
-            _ObjUpdateList.TryGetValue(pObjType.Name, out varSql);
+            _ObjUpdateList.TryGetValue(pObjType.Name + "\0" + pSqlFilter, out varSql);
 
             if (varSql != null)
                 return varSql;
@@ -280,7 +280,7 @@ namespace data.fiscal.io
 
             try
             {
-                _ObjUpdateList.TryAdd(pObjType.Name, varSelectSql);
+                _ObjUpdateList.TryAdd(pObjType.Name + "\0" + pSqlFilter, varSelectSql);
             }
             catch
             {

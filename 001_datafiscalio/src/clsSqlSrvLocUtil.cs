@@ -31,9 +31,9 @@ namespace data.fiscal.io {
                 }
                 clsReturn clsStart = await funcTryToStartAsync(fileList);
                 if(clsStart.ActionDone) {
-                    // On a successful start this returns the failed connection test, so the caller
-                    // gets ActionDone false.
-                    return connectionTest;
+                    // On a successful start this returns the start result, so the caller
+                    // gets ActionDone true.
+                    return clsStart;
                 }
             } catch(Exception ex) {
                 returnFunc.AddException(ex);

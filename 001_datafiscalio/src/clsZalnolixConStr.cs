@@ -64,6 +64,7 @@ namespace data.fiscal.io
         /// </summary>
         private clsSecurity varclsSecurity = new clsSecurity();
         private static clsFileManager varclsFileManager = new clsFileManager();
+        private Boolean varLoadFailed = false;
 
         /**********************************************************************************************************/
         #region [ Definições ]
@@ -220,7 +221,11 @@ namespace data.fiscal.io
                 // Loading returns decrypted credentials, which are encrypted again below before
                 // the list is written.
                 List<ZalnolixConStrModel> varclsConfigList = funcLoadZalnolixConfigBuffer();
-                // An empty or unreadable file forces a write even when the only-if-missing flag is
+                if (varLoadFailed)
+                {
+                    throw new InvalidDataException("Não foi possível ler o arquivo de configuração.");
+                }
+                // An empty file forces a write even when the only-if-missing flag is
                 // set.
                 if (varclsConfigList.Count <= 0) {
                     varClearAll = true;
@@ -326,6 +331,10 @@ namespace data.fiscal.io
             try
             {
                 List<ZalnolixConStrModel> varclsConfigList = funcLoadZalnolixConfigBuffer();
+                if (varLoadFailed)
+                {
+                    throw new InvalidDataException("Não foi possível ler o arquivo de configuração.");
+                }
                 // Deletion matches by GUID only, so a model with an empty GUID removes only
                 // entries whose GUID compares equal to it.
                 varclsConfigList.RemoveAll(r => clsFunction.IsEqual(r.ZalnolixGuid, pclsModel.ZalnolixGuid));
@@ -361,6 +370,7 @@ namespace data.fiscal.io
         public List<ZalnolixConStrModel> funcLoadZalnolixConfigBuffer()
         {
             List<ZalnolixConStrModel> varclsConfigList = new List<ZalnolixConStrModel>();
+            varLoadFailed = false;
             try
             {
                 Boolean varResetSource = false;
@@ -501,6 +511,7 @@ namespace data.fiscal.io
             catch (Exception)
             {
                 // Administrators see load errors; everyone else gets an empty list.
+                varLoadFailed = true;
                 if (clsFunction.IsAdmin)
                 {
                     throw;

@@ -629,10 +629,8 @@ namespace data.fiscal.io
             return await funcRunSqlActionAsync(pStringSql, async delegate
             {
                 string varSqlStringLocal = pStringSql;
-                using (NpgsqlConnection varZalnolixConn = await funcGetConnAsync())
-                {
-                    return await varZalnolixConn.QueryAsync<T>(sql: varSqlStringLocal, commandTimeout: funcGetZalnolixCommandTimeout());
-                }
+                NpgsqlConnection varZalnolixConn = await funcGetConnAsync();
+                return await varZalnolixConn.QueryAsync<T>(sql: varSqlStringLocal, commandTimeout: funcGetZalnolixCommandTimeout());
             });
         }
         /// <summary>
@@ -645,10 +643,8 @@ namespace data.fiscal.io
             return await funcRunSqlActionAsync(pStringSql, async delegate
             {
                 string varSqlStringLocal = pStringSql;
-                using (NpgsqlConnection varDbaaConn = await funcGetConnAsync())
-                {
-                    return await varDbaaConn.QueryAsync<T>(sql: varSqlStringLocal, param: pParamList, commandTimeout: funcGetZalnolixCommandTimeout());
-                }
+                NpgsqlConnection varDbaaConn = await funcGetConnAsync();
+                return await varDbaaConn.QueryAsync<T>(sql: varSqlStringLocal, param: pParamList, commandTimeout: funcGetZalnolixCommandTimeout());
             }
             );
         }
@@ -737,10 +733,8 @@ namespace data.fiscal.io
             return await funcRunSqlActionAsync(pStringSql, async delegate
             {
                 string varSqlStringLocal = pStringSql;
-                using (NpgsqlConnection varZalnolixConn = await funcGetConnAsync())
-                {
-                    return await varZalnolixConn.ExecuteAsync(varSqlStringLocal, pObjectList);
-                }
+                NpgsqlConnection varZalnolixConn = await funcGetConnAsync();
+                return await varZalnolixConn.ExecuteAsync(varSqlStringLocal, pObjectList);
             }
             , true);
         }

@@ -1151,7 +1151,7 @@ namespace data.fiscal.io
 
                         if (varItem.Object == null)
                         {
-                            varCommand.Parameters.AddWithValue(varItem.Name, varItem.Object);
+                            varCommand.Parameters.AddWithValue(varItem.Name, DBNull.Value);
                             continue;
                         }
 

@@ -558,17 +558,19 @@ namespace data.fiscal.io
 
         public CertContent GetClone()
         {
-            return (CertContent)this.MemberwiseClone();
+            CertContent varClone = (CertContent)this.MemberwiseClone();
+            GC.SuppressFinalize(varClone);
+            return varClone;
         }
 
         object ICloneable.Clone()
         {
-            return (CertContent)this.MemberwiseClone();
+            return this.GetClone();
         }
 
         /// <summary>
-        /// The finalizer disposes Content as well. A clone that is collected therefore closes a
-        /// stream that the original may still be reading.
+        /// The finalizer disposes Content as well. Clones are not finalized, so a collected clone
+        /// leaves the shared stream open for the original.
         /// </summary>
         ~CertContent()
         {

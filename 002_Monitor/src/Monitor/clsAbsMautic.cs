@@ -303,12 +303,11 @@ namespace Monitor
                 dynamic _Parameter = funcGetContactBySearch(_IpAddress);
 
                 int _Counter = 0;
-                // _response is reused for every item, and funcGetMauticData only writes non-empty
-                // values. A field left empty by a later contact therefore keeps the value from an
-                // earlier one.
+                // Each item is mapped onto a fresh MauticContact, so no field carries over from
+                // an earlier contact.
                 foreach (dynamic _item in _Parameter)
                 {
-                    _response = funcGetMauticData(_item, _response);
+                    _response = funcGetMauticData(_item, new MauticContact());
 
                     if (_MachineId.Equals(_response.monitor_serial_number))
                     {

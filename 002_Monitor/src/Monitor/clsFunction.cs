@@ -35,7 +35,7 @@ namespace Monitor
             {
                 try
                 {
-                    RegistryKey key = Registry.LocalMachine.OpenSubKey(registerpath, true);
+                    RegistryKey key = Registry.LocalMachine.OpenSubKey(registerpath, false);
                     if (key != null)
                     {
                         return (string)key.GetValue(pParameter);

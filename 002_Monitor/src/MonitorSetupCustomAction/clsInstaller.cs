@@ -96,8 +96,9 @@ namespace MonitorSetupCustomAction
                 Context.LogMessage("Target Dir " + mTargetDir);
                 string mExePath = Monitor.clsFunction.funcFixFilePath(mTargetDir + "\\Monitor.exe");
                 // The Run value stores the path and the "/startup" switch in one string, while the
-                // shortcut gets the bare path and sets the switch as its own argument.
-                string mExeName = mExePath + " /startup";
+                // shortcut gets the bare path and sets the switch as its own argument. A path with
+                // spaces is quoted, so Windows does not run a shorter prefix of it.
+                string mExeName = (mExePath.Contains(" ") ? "\"" + mExePath + "\"" : mExePath) + " /startup";
                 Monitor.clsStartUpManager.AddApplicationToStartup(mExeName);
                 Monitor.clsFileManager.AddApplicationToStartup(mExePath);
             }

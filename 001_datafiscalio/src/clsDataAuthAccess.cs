@@ -224,7 +224,7 @@ namespace data.fiscal.io
             {
                 await _semaphore.WaitAsync();
 
-                _clsBufferList.Clear();
+                _clsBufferList = new List<AuthAccess>();
 
                 _clsAccessList.Clear();
             }

@@ -55,7 +55,7 @@ namespace data.fiscal.io
             {
                 await _semaphore.WaitAsync();
 
-                _clsBufferList.Clear();
+                _clsBufferList = new List<AuthObject>();
             }
             finally
             {

@@ -73,38 +73,41 @@ namespace data.fiscal.io
 
         public async Task<ChannelFilial> funcGetItemByKeyAsync(string pChannel, string pFilial)
         {
-            if(_clsBufferList == null)
+            List<ChannelFilial> varList;
+            while ((varList = _clsBufferList) == null)
             {
                 await funcLoadBufferList();
             }
 
             // The cached rows are returned as they are, not cloned, so changes by a caller alter
             // the shared cache.
-            var varResul = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.ChannelId, pChannel) && clsFunction.IsEqual(r.FilialId, pFilial));
+            var varResul = varList.FirstOrDefault(r => clsFunction.IsEqual(r.ChannelId, pChannel) && clsFunction.IsEqual(r.FilialId, pFilial));
 
             return varResul;
         }
 
         public async Task<List<ChannelFilial>> funcGetListByChannelAsync(string pChannel)
         {
-            if (_clsBufferList == null)
+            List<ChannelFilial> varList;
+            while ((varList = _clsBufferList) == null)
             {
                 await funcLoadBufferList();
             }
 
-            var varResul = _clsBufferList.Where(r => clsFunction.IsEqual(r.ChannelId, pChannel));
+            var varResul = varList.Where(r => clsFunction.IsEqual(r.ChannelId, pChannel));
 
             return varResul.ToList();
         }
 
         public async Task<List<ChannelFilial>> funcGetListByFilialAsync(string pFilial)
         {
-            if(_clsBufferList == null)
+            List<ChannelFilial> varList;
+            while ((varList = _clsBufferList) == null)
             {
                 await funcLoadBufferList();
             }
 
-            var varResul = _clsBufferList.Where(r => clsFunction.IsEqual(r.FilialId, pFilial));
+            var varResul = varList.Where(r => clsFunction.IsEqual(r.FilialId, pFilial));
 
             return varResul.ToList();
         }

@@ -87,11 +87,13 @@ namespace data.fiscal.io
         /// <returns>Lista da classe ComexDeadLine</returns>
         public async Task<List<ComexDeadLine>> funcGetListAsync()
         {
-            if (_clsBufferList == null)
+            List<ComexDeadLine> varList;
+            while ((varList = _clsBufferList) == null)
                 await funcLoadBufferListAsync();
 
-            // If a reset runs between the load and this line, the list can be null again here.
-            return _clsBufferList.ToList();
+            // The list is read through a local reference, which a reset on another thread does
+            // not clear.
+            return varList.ToList();
         }
 
 

@@ -219,6 +219,7 @@ namespace data.fiscal.io
 			List<string> varDocList = (pDocList.Select(r => r.Chave).Distinct()).ToList();
 
 			string varStrikSql = funcGetSqlIn("BtiDocKey", varDocList);
+			_clsBuffer = new BatchItem();
 			int varResult = await this.funcDeleteByFilterAsync(varStrikSql);
 			return varResult;
 		}

@@ -650,6 +650,7 @@ namespace data.fiscal.io
             if (pDocList.Count <= 0) return 0;
             var varKeyList = pDocList.Select(r => r.Chave).Distinct().ToList();
             string varSqlIn = funcGetSqlIn("Chave", varKeyList);
+            _clsBuffer = new Document();
             return await funcDeleteByFilterAsync(varSqlIn).ConfigureAwait(false);
         }
     }

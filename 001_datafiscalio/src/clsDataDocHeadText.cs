@@ -111,6 +111,7 @@ namespace data.fiscal.io
         public async Task<int> funcDeleteAsync(DocHeadText pObject)
         {
             var varRetFunc = await funcDeleteByObjectAsync(pObject);
+            await funcResetBufferAsync();
             return varRetFunc;
         }
 
@@ -118,6 +119,7 @@ namespace data.fiscal.io
         {
             string varFilterSql = "Chave = '" + funcSqlText(pclsDoc.Chave) + "'";
             var varRetFunc = await funcDeleteByFilterAsync(varFilterSql);
+            await funcResetBufferAsync();
             return varRetFunc;
         }
 
@@ -144,6 +146,7 @@ namespace data.fiscal.io
             var varListStr = pDocList.Select(r => r.Chave).Distinct().ToList();
             string varSqlStr = funcGetSqlIn("Chave", varListStr);
             varRetFunc = await funcDeleteByFilterAsync(varSqlStr);
+            await funcResetBufferAsync();
             return varRetFunc;
         }
 

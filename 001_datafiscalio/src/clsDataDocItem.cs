@@ -194,6 +194,7 @@ namespace data.fiscal.io
         public async Task<int> funcDeleteByDocKeyAsync(string pDocKey)
         {
             string varWhere = "Chave = '" + funcSqlValue(pDocKey) + "'";
+            _clsBuffer = new DocItem();
             return await funcDeleteByFilterAsync(varWhere);
         }
         public async Task<long> funcGetTotalByDocKeyAsync(string pDocKey)
@@ -226,6 +227,7 @@ namespace data.fiscal.io
             List<string> varDocList = pDocList.Select(r => r.Chave).Distinct().ToList();
             string varWhere = funcGetSqlIn("Chave", varDocList);
 
+            _clsBuffer = new DocItem();
             return await funcDeleteByFilterAsync(varWhere);
         }
 

@@ -215,7 +215,7 @@ namespace data.fiscal.io
             var varParallelThreads = varclsConfig.ParallelThreads.funcConvStrToInt();
             // When parallel work is off, the semaphore admits one batch at a time, so batches run
             // one after another.
-            if(varclsConfig.IsParallel() == false) varParallelThreads = 1;
+            if(varclsConfig.IsParallel() == false || varParallelThreads < 1) varParallelThreads = 1;
 
             var varPartList = new List<IEnumerable<Document>>();
             for (var varIndex = 0; varIndex <= varCounter; varIndex++)

@@ -176,7 +176,7 @@ namespace data.fiscal.io
             Configuration varclsConfig = await _clsDataConfig.funcGetItemByKeyAsync();
 
             int varThreads = clsFunction.funcConvStrToInt(varclsConfig.ParallelThreads);
-            if (!varclsConfig.IsParallel())
+            if (!varclsConfig.IsParallel() || varThreads < 1)
                 varThreads = 1;
 
             var varSetPage = new List<IEnumerable<DueHeader>>();

@@ -880,7 +880,7 @@ namespace data.fiscal.io
         var varParallels = clsFunction.funcConvStrToInt(varConfigEnv.ParallelThreads);
 
         //** AJUSTA FLAG PARALELO **//
-        if (!varConfigEnv.IsParallel())
+        if (!varConfigEnv.IsParallel() || varParallels < 1)
         {
           varParallels = 1;
         }

@@ -828,7 +828,7 @@ namespace data.fiscal.io
     /// Atualizar registros
     /// </summary>
     /// <param name="pObjectList">Lista de TaskAction</param>
-    public async void funcUpdateRangeAsync(List<TaskAction> pObjectList)
+    public async Task funcUpdateRangeAsync(List<TaskAction> pObjectList)
     {
       foreach (TaskAction varObject in pObjectList)
       {

@@ -759,11 +759,11 @@ namespace data.fiscal.io
                     varCommand.CommandTimeout = funcGetZalnolixCommandTimeout();
                     foreach (clsObjectType varParam in pParamList)
                     {
-                        // A null value is added without a type, so Npgsql has to infer the type
-                        // for the NULL.
+                        // A null value is added as DBNull without a type, so Npgsql has to infer
+                        // the type for the NULL.
                         if (varParam.Object is null)
                         {
-                            varCommand.Parameters.AddWithValue(varParam.Name, varParam.Object);
+                            varCommand.Parameters.AddWithValue(varParam.Name, DBNull.Value);
                         }
                         else if (varParam.Object.GetType().Equals(typeof(string)))
                         {

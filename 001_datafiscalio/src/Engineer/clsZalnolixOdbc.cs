@@ -375,9 +375,9 @@ namespace data.fiscal.io.Engineer
                         // Verifica se trata-se de um dado nulo
                         if (varObject.Object == null)
                         {
-                            // Null values are passed to the provider as they are, with no type
+                            // Null values are passed to the provider as DBNull, with no type
                             // given.
-                            varCommand.Parameters.AddWithValue(varObject.Name, varObject.Object);
+                            varCommand.Parameters.AddWithValue(varObject.Name, DBNull.Value);
                             // Vai para o próximo elemento
                             continue;
                         }

@@ -477,7 +477,7 @@ namespace data.fiscal.io.Engineer
         }
 
         /// <summary>
-        /// A null value is passed to AddWithValue as is. Strings are added as VarChar, other types
+        /// A null value is passed to AddWithValue as DBNull. Strings are added as VarChar, other types
         /// go by inference. Order in pParamList must match the placeholder order.
         /// </summary>
         public override async Task<int> funcExecuteNonQueryAsync(string pStringSql, List<clsObjectType> pParamList)
@@ -493,7 +493,7 @@ namespace data.fiscal.io.Engineer
                     {
                         if (varObjectType.Object == null)
                         {
-                            varCommand.Parameters.AddWithValue(varObjectType.Name, varObjectType.Object);
+                            varCommand.Parameters.AddWithValue(varObjectType.Name, DBNull.Value);
                         }
                         else
                         {

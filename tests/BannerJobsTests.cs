@@ -114,6 +114,7 @@ namespace tests
             Assert.False(await funcOpen(new MktBanner { mbEndDate = "2024-06-14" }));
             Assert.False(await funcOpen(new MktBanner { mbSqlFilterData = varCount, mbSqlFilterDataGtZero = "N" }));
             Assert.True(await funcOpen(new MktBanner { mbSqlFilterData = "DELETE FROM mktbanner" }));
+            Assert.True(clsMktBannerSqlHelper.funcValidateSqlCountFilter(varCount + "\nDELETE FROM mktbanner").HasError);
             Assert.False(await funcOpen(new MktBanner { mbPlanExt = "ENTERPRISE" }));
             Assert.False(await funcOpen(new MktBanner { mbFeatExclude = "F-LOCK1;F-NONE", mbFeatExcludeAll = "Y" }));
         }

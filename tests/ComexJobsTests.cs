@@ -78,7 +78,7 @@ namespace tests
             await funcSyncAsync("8471|SP|DirRem|10", "84 71||DirRem|11", "|SP|DirRem|12", "*|*|DirRem|13", "8471,8473|SP|*|14", "8471|*|*|15", "*|MG|*|16");
             await funcCheckAsync("0101, 8471|35|SP|DirRem|10/20", "8471|31|MG|DirRem|11/20", "0101|35|SP|DirRem|12/20", "0101|31|MG|DirRem|13/20",
                 "8473|35|SP|IndRem|14/20", "8471|31|MG|IndRem|15/20", "0101|31|MG|IndRem|16/20", "0101|33|RJ|IndRem|180/20",
-                "0101|33|RJ|ExpBalance|30/10", "0101|33|RJ|Other|/");
+                "0101|33|RJ|ExpBalance|30/10", "0101|33|RJ|Other|/", "0101,|35|SP|DirRem|12/20", "0102|31||IndRem|16/20");
             await funcSyncAsync("||*|45", "8471|SP|DirRem|5");
             Assert.Equal(2, (await new clsDataComexDeadLine().funcGetListAsync()).Count);
             await funcCheckAsync("8471|35|SP|DirRem|5/20", "0101|33|RJ|IndRem|45/20");

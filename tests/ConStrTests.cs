@@ -46,6 +46,11 @@ namespace tests
                 var varFileText = File.ReadAllText(varFile);
                 Assert.DoesNotContain("s3cret", varFileText);
                 Assert.DoesNotContain("Host=db.example", varFileText);
+
+                // A file this user cannot read is left as it is, not replaced by the one profile saved.
+                File.WriteAllText(varFile, "{" + varFileText);
+                Assert.True(varConStr.funcSaveZalnolixConfigBuffer(varConfig, varPlain, false).HasError);
+                Assert.Equal("{" + varFileText, File.ReadAllText(varFile));
             }
             finally
             {

@@ -103,12 +103,15 @@ namespace tests
             await varData.funcSetAsync("GroupByP5", "Model");
             await varData.funcSetByStartAsync("FilterByP5", "41");
             await varData.funcSetAsync("P5-LONG", new string('x', 300));
+            await varData.funcSetAsync(new List<Parameter> { new Parameter { Code = "P5-LIST-OLD", Value = "1" } });
+            await varData.funcSetAsync(new List<Parameter> { new Parameter { Code = "P5-LIST-OLD", Value = "2" }, new Parameter { Code = "P5-LIST-NEW", Value = "3" } });
 
             varData.funcResetBuffer();
             Assert.Equal("Dark", await varData.funcGetAsync("P5-THEME", false));
             Assert.Equal("Light", await varData.funcGetAsync("P5-THEME", false, true));
             Assert.Equal("3|41", await varData.funcGetAsync("P5-COUNT", false) + "|" + await varData.funcGetAsync("FilterByP5", false));
             Assert.Equal(new string('x', 300), await varData.funcGetAsync("P5-LONG", false));
+            Assert.Equal("2|3", await varData.funcGetAsync("P5-LIST-OLD", false) + "|" + await varData.funcGetAsync("P5-LIST-NEW", false));
 
             await varData.funcClearFiltersAsync();
             varData.funcResetBuffer();
@@ -139,6 +142,11 @@ namespace tests
             varStored.xMotivo = "Autorizado";
             await varDataDoc.funcUpdateAsync(varStored);
             Assert.Equal("4001|Autorizado", (await new clsDataDoc().funcGetListByChaveAsync(varKey)).Select(r => r.Num + "|" + r.xMotivo).Single());
+            await varDataDoc.funcGetItemByChaveAsync(varKey);
+            var varCached = await varDataDoc.funcGetItemByChaveAsync(varKey);
+            varCached.xMotivo = "Cancelado";
+            await varDataDoc.funcUpdateAsync(varCached);
+            Assert.Equal("Cancelado", (await new clsDataDoc().funcGetItemByKeyAsync(varFilial, varKey)).xMotivo);
             Assert.Contains(await varDataDoc.funcGetTotalGroupByModelAsync(), r => r.Item == "55" && r.Quant >= 1);
             var varResume = await varDataDoc.funcGetQuantValueByFullSqlAsync("quant", "total", "SELECT count(*) AS quant, sum(replace(valor, ',', '.')) AS total FROM document WHERE chave = '" + varKey + "'");
             Assert.Equal(1 + 150.5, varResume.Quant + varResume.Value);
@@ -146,6 +154,11 @@ namespace tests
             Assert.Equal(500, (await new clsDataDocItem().funcGetItemByKeyAsync(varKey, "001")).infAdProd.Length);
             Assert.Equal("Correção", (await new clsDataEvent().funcGetItemByKeyAsync(varKey, "110110", "01")).xJust);
             Assert.Equal("Pedido 12", (await new clsDataDocHeadText().funcGetItemByKeyAsync(varKey)).infCpl);
+            Assert.Null(await new clsDataDocHeadText().funcGetItemByKeyAsync(""));
+            Assert.Null(await new clsDataDocHeadText().funcGetItemByKeyAsync(varKey + "X"));
+            Assert.Null(await new clsDataDocHeadText().funcGetItemByKeyAsync(varKey + "X"));
+            Assert.Equal(0, await new clsDataDocStatus().funcDeleteByStatusListAsync(varFilial, varKey, new List<string>()));
+            Assert.NotNull(await new clsDataDocStatus().funcGetItemByKeyAsync(varFilial, varKey, "OK"));
             Assert.Equal("75,25", (await new clsDataDocDuplicate().funcGetItemByKeyAsync(varKey, "001")).vDup);
 
             var varPlugin = (await varDataDoc.funcGetListToPluginAsync(new List<Document> { varDoc })).Single();

@@ -118,6 +118,23 @@ namespace tests
             await varDataPartner.funcUpdateAsync(varPartner);
             Assert.Equal("Fornecedor SA", (await varDataPartner.funcGetItemByKeyAsync("22333444000155")).Name);
             Assert.Single(await varDataPartner.funcGetPartnerByIdAsync(new List<string> { "22333444000155", "00000000000000" }));
+            var varDataConfig = new clsDataConfig();
+            var varConfig = await varDataConfig.funcGetItemByKeyAsync("");
+            var varOldParallel = new[] { varConfig.ParallelProcess, varConfig.ParallelThreads };
+            varConfig.ParallelProcess = "1";
+            varConfig.ParallelThreads = "";
+            await varDataConfig.funcUpdateAsync(varConfig);
+            try
+            {
+                var varFound = varDataPartner.funcGetPartnerByIdAsync(new List<string> { "22333444000155" });
+                Assert.Same(varFound, await Task.WhenAny(varFound, Task.Delay(10000)));
+            }
+            finally
+            {
+                varConfig.ParallelProcess = varOldParallel[0];
+                varConfig.ParallelThreads = varOldParallel[1];
+                await varDataConfig.funcUpdateAsync(varConfig);
+            }
 
             var varDataLink = new clsDataPartnerFilial();
             var varLink = new PartnerFilial { Partner = "22333444000155", Filial = "11222333000181" };
@@ -288,6 +305,9 @@ namespace tests
             var varProfile = await varDataProfile.funcInsertAsync(new AuthProfile { pflDesc = "Fiscal" });
             var varGroup = await varDataGroup.funcInsertAsync(new AuthGroup { upfProfile = varProfile.pflId, upfUserEmail = "Fiscal@Example.com" });
             var varRule = await varDataAccess.funcInsertAsync(new AuthAccess { ahaProfile = varProfile.pflId, ahaObject = "FILIAL-MANAGER", ahaActList = "VIEW;EDIT", ahaObjList = varGranted.CNPJ });
+            var varEditProfile = await varDataProfile.funcInsertAsync(new AuthProfile { pflDesc = "Edição" });
+            var varEditGroup = await varDataGroup.funcInsertAsync(new AuthGroup { upfProfile = varEditProfile.pflId, upfUserEmail = "Fiscal@Example.com" });
+            var varEditRule = await varDataAccess.funcInsertAsync(new AuthAccess { ahaProfile = varEditProfile.pflId, ahaObject = "FILIAL-MANAGER", ahaActList = "EDIT", ahaObjList = varHidden.CNPJ });
             try
             {
                 varConfig.UserEmail = "fiscal@example.com";
@@ -298,7 +318,7 @@ namespace tests
                 Assert.True(await varDataAccess.funcHasAccessAsync("FILIAL-MANAGER", "VIEW", varGranted.CNPJ));
                 Assert.False(await varDataAccess.funcHasAccessAsync("FILIAL-MANAGER", "DELETE", varGranted.CNPJ));
                 Assert.False(await varDataAccess.funcHasAccessAsync("FILIAL-MANAGER", "VIEW", varHidden.CNPJ));
-                Assert.Equal(new[] { varGranted.CNPJ }, await varDataAccess.funcGetAhaObjList("FILIAL-MANAGER", "EDIT"));
+                Assert.Equal(new[] { varGranted.CNPJ, varHidden.CNPJ }.OrderBy(r => r), (await varDataAccess.funcGetAhaObjList("FILIAL-MANAGER", "EDIT")).OrderBy(r => r));
                 var varVisible = (await varDataFilial.funcGetListAsync(false)).Select(r => r.CNPJ).ToList();
                 Assert.Contains(varGranted.CNPJ, varVisible);
                 Assert.DoesNotContain(varHidden.CNPJ, varVisible);
@@ -324,6 +344,9 @@ namespace tests
                 await varDataAccess.funcDeleteAsync(varRule);
                 await varDataGroup.funcDeleteAsync(varGroup);
                 await varDataProfile.funcDeleteAsync(varProfile);
+                await varDataAccess.funcDeleteAsync(varEditRule);
+                await varDataGroup.funcDeleteAsync(varEditGroup);
+                await varDataProfile.funcDeleteAsync(varEditProfile);
                 varConfig.UserEmail = varOldEmail;
                 await varDataConfig.funcUpdateAsync(varConfig);
                 await varDataAccess.funcReloadAccessAsync();

@@ -59,7 +59,10 @@ namespace tests
             await varItemDao.funcInsertAsync(new BatchItem { BtiBatch = varApi.BthId, BtiDocKey = "K2", BtiStatus = "FINERROR" });
             var varTotal = await varItemDao.funcGetTotalAsync(varApi.BthId);
             Assert.Equal(new long[] { 2, 2, 1 }, new[] { varTotal.TotGeral, varTotal.TotFinsh, varTotal.TotError });
+            Assert.DoesNotContain(await varHeadDao.funcGetFinishedErrorAsync(clsDataBatchHead.enApiServer.OnAllPlaces), r => r.BthStatus == "PLANNED");
+            Assert.True(await varHeadDao.funcExistAsync(varApi.BthId));
             Assert.Equal(1, await varHeadDao.funcReleaseAsync(await varItemDao.funcGetListByBatchAsync(varApi.BthId), 10));
+            Assert.False(await varHeadDao.funcExistAsync(varApi.BthId));
 
             var varScanDao = new clsDataBatchScan();
             await varScanDao.funcInsertAsync(new BatchScan { BtsId = "S1", BtsComIdnt = "F1", BtsBeginDate = "B", BtsEndDate = "E", BtsDocType = "NFE", BtsStDate = "2024-02-01" });

@@ -11,7 +11,7 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// The data jobs of issue 5 on the run's SQLite database, each test on rows (keys) of its own.
+    /// The data jobs on the run's SQLite database, each test on rows (keys) of its own.
     /// </summary>
     public class DataJobsTests
     {

@@ -61,9 +61,9 @@ namespace data.fiscal.io
             try
             {
                 await _semaphore.WaitAsync();
-                // Clear empties the list in place, so a list that was handed out earlier by
-                // reference also becomes empty.
-                _clsBufferList.Clear();
+                // A new list replaces the old one, so a reader still holding the old one is not
+                // cleared under it.
+                _clsBufferList = new List<AuthProfile>();
             }
             finally
             {
@@ -83,21 +83,18 @@ namespace data.fiscal.io
         /// <returns>Retorna um objeto da classe AuthProfile</returns>
         public async Task<AuthProfile> funcGetItemByKeyAsync(string pPflId)
         {
-            AuthProfile varOject;
-            await _semaphore.WaitAsync();
-            try
+            // The list is read through a local reference, which a reset on another thread
+            // replaces instead of clearing.
+            var varList = _clsBufferList;
+            if (varList.Count <= 0)
             {
-                if (_clsBufferList.Count <= 0)
-                    _clsBufferList = await this.funcGetByFilterAsync("");
+                await this.funcLoadBufferListAsync();
+                varList = _clsBufferList;
+            }
 
-                // A clone is returned, so callers can edit the profile without changing the cached
-                // copy.
-                varOject = _clsBufferList.FirstOrDefault(r => clsFunction.IsEqual(r.pflId, pPflId));
-            }
-            finally
-            {
-                _semaphore.Release();
-            }
+            // A clone is returned, so callers can edit the profile without changing the cached
+            // copy.
+            AuthProfile varOject = varList.FirstOrDefault(r => clsFunction.IsEqual(r.pflId, pPflId));
 
             return varOject?.GetClone();
         }
@@ -108,18 +105,14 @@ namespace data.fiscal.io
         /// <returns>Lista da classe AuthProfile</returns>
         public async Task<List<AuthProfile>> funcGetListAsync()
         {
-            await _semaphore.WaitAsync();
-            try
+            var varList = _clsBufferList;
+            if (varList.Count <= 0)
             {
-                if (_clsBufferList.Count <= 0)
-                    _clsBufferList = await this.funcGetByFilterAsync("");
-                // ToList returns a new list, but the items in it are the cached objects themselves.
-                return _clsBufferList.ToList();
+                await this.funcLoadBufferListAsync();
+                varList = _clsBufferList;
             }
-            finally
-            {
-                _semaphore.Release();
-            }
+            // ToList returns a new list, but the items in it are the cached objects themselves.
+            return varList.ToList();
         }
 
         /// <summary>

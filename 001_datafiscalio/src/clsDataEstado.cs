@@ -67,11 +67,11 @@ namespace data.fiscal.io
 
         public async Task<List<Estado>> funcGetListAsync(bool pWthAN)
         {
-            // Once loaded the cached list is returned, without the added entries when pWthAN is
-            // false; with pWthAN callers get the shared list itself.
-            if (_clsBufferList.Count > 0)
+            // Only the list with the added entries is cached, and callers get the shared list
+            // itself; a list without them is read from the database each time.
+            if (pWthAN && _clsBufferList.Count > 0)
             {
-                return pWthAN ? _clsBufferList : _clsBufferList.Where(r => !funcIsAddedEntry(r)).ToList();
+                return _clsBufferList;
             }
             string varSqlStr = "Sigla ASC";
             var varRetFunc = await funcGetByFilterAsync("", varSqlStr);
@@ -93,12 +93,6 @@ namespace data.fiscal.io
                 }
             }
             return varRetFunc;
-        }
-
-        private static bool funcIsAddedEntry(Estado pEstado)
-        {
-            return (pEstado.Code == "00" && pEstado.Sigla == "AN" && pEstado.Nome == "Nacional")
-                || (pEstado.Code == "" && pEstado.Sigla == "" && pEstado.Nome == "");
         }
     }
 }

@@ -39,7 +39,9 @@ namespace tests
             Assert.Equal(1, await new clsDataDueLink().funcGetTotalAsync(varList));
             Assert.Equal(1, await new clsDataDueItemRem().funcReleaseAsync(varList));
             Assert.Equal(1, await new clsDataDueItem().funcReleaseAsync(varList));
+            Assert.Equal("D1", (await varDao.funcGetItemByKeyAsync("F1", "D1")).Num);
             Assert.Equal(1, await varDao.funcReleaseAsync(varList));
+            Assert.Null(await varDao.funcGetItemByKeyAsync("F1", "D1"));
         }
 
         [Fact]

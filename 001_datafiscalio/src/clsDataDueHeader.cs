@@ -418,6 +418,7 @@ namespace data.fiscal.io
 
             var varDueListNum = pDocFiscalList.Select(r => r.Num).Distinct().ToList();
             string varSql = funcGetSqlIn("Num", varDueListNum);
+            _clsBuffer = new DueHeader();
 
             return await funcDeleteByFilterAsync(varSql);
         }

@@ -437,6 +437,7 @@ namespace data.fiscal.io
             var varIdList = pDocList.Select(r => r.Chave).Distinct().ToList();
 
             string varSql = funcGetSqlIn("Chave", varIdList);
+            _clsBuffer = new Event();
 
             return await funcDeleteByFilterAsync(varSql);
         }

@@ -1288,6 +1288,7 @@ namespace data.fiscal.io
                         select r.Chave).Distinct().ToList();
 
       var varSql = funcGetSqlIn("DocKey", varKeyList);
+      _clsBuffer = new TaskAction();
 
       var result = await funcDeleteByFilterAsync(varSql);
 
@@ -1309,6 +1310,7 @@ namespace data.fiscal.io
                         select r.Chave + "-" + r.tpEvento + "-" + r.nSeqEvento).Distinct().ToList();
 
       var varSql = funcGetSqlIn("DocKey", varKeyList);
+      _clsBuffer = new TaskAction();
 
       var result = await funcDeleteByFilterAsync(varSql);
 

@@ -63,6 +63,7 @@ namespace data.fiscal.io
     public async Task<int> funcDeleteByProfileDateAsync(string pProfile, string pDate)
     {
       string varFilter =" Profile = '" + funcSqlValue(pProfile) + "' AND uuDateDay <= '" + funcSqlValue(pDate) + "'";
+      _clsBuffer = new UserUsage();
       return await funcDeleteByFilterAsync(varFilter);
     }
 

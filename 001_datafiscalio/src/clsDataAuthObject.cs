@@ -320,7 +320,7 @@ namespace data.fiscal.io
 
             foreach (var varProfile in varAuthProfileList)
             {
-                // Read again after the passes above, since each insert reset the access cache.
+                // Read again after the passes above, since each save reset the access cache.
                 var varLstAuthAccess = await varclsDataAuthAccess.funcGetListByProfileAndObjectAsync(varProfile.pflId, "TAG-SET-ITEM");
 
                 // Starts with an empty AuthAccess, so the first row is compared with its default

@@ -85,8 +85,8 @@ namespace data.fiscal.io
             var varList = await funcGetByFilterAsync(varFilterSql);
             varObject = varList.FirstOrDefault();
            
-            // Each miss appends a new entry and nothing evicts them, so the cache grows until
-            // reset.
+            // Each miss that finds a row appends a new entry and nothing evicts them, so the
+            // cache grows until reset.
             await funcAddToBufferAsync(pChave, varObject);
             return varObject;
         }

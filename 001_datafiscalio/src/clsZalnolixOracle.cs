@@ -510,13 +510,12 @@ namespace data.fiscal.io
                 {
                     varCommand.CommandTimeout = clsFunction.funcGetZalnolixCommandTimeout();
 
-                    // Both branches add the value the same way, so a null value is passed as it
-                    // stands.
+                    // A null value is passed as DBNull; other values are added as they stand.
                     foreach (var varItem in pParamList)
                     {
                         if (varItem.Object == null)
                         {
-                            varCommand.Parameters.Add(varItem.Name, varItem.Object);
+                            varCommand.Parameters.Add(varItem.Name, DBNull.Value);
                         }
                         else
                         {

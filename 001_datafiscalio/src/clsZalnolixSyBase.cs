@@ -538,10 +538,10 @@ namespace data.fiscal.io
 
                     foreach (var varParam in pParamList)
                     {
-                        // Null values go through AddWithValue unchanged. Strings are bound as
+                        // Null values go through AddWithValue as DBNull. Strings are bound as
                         // NChar to match the key columns, and every other type is inferred by the
                         // provider.
-                        if (varParam.Object == null) varCommand.Parameters.AddWithValue(varParam.Name,  varParam.Object);
+                        if (varParam.Object == null) varCommand.Parameters.AddWithValue(varParam.Name,  DBNull.Value);
                         else
                         {
                             if (varParam.Object.GetType().Equals(typeof(string)))

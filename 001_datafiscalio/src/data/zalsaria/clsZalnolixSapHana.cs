@@ -564,12 +564,12 @@ namespace data.zalsaria
                     varCommand.CommandTimeout = clsFunction.funcGetZalnolixCommandTimeout();
                     foreach (clsObjectType varParam in pParamList)
                     {
-                        // A null value is added with AddWithValue, leaving the provider to choose
-                        // its type, while strings are bound as VarChar and other values are
+                        // A null value is added with AddWithValue as DBNull, leaving the provider to
+                        // choose its type, while strings are bound as VarChar and other values are
                         // inferred from their runtime type.
                         if (varParam.Object == null)
                         {
-                            varCommand.Parameters.AddWithValue(varParam.Name, varParam.Object);
+                            varCommand.Parameters.AddWithValue(varParam.Name, DBNull.Value);
                         }
                         else if (varParam.Object.GetType().Equals(typeof(string)))
                         {

@@ -61,14 +61,14 @@ namespace data.fiscal.io
         /// </summary>
         public Configuration funcGetItemFromBuffer()
         {
-            Configuration _clsReturn = null;
+            Configuration _clsReturn = _clsBuffer;
 
-            if (_clsBuffer == null)
+            if (_clsReturn == null)
             {
                 return new Configuration();
             }
 
-            _clsReturn = _clsBuffer.GetClone();
+            _clsReturn = _clsReturn.GetClone();
 
             return _clsReturn;
         }
@@ -135,31 +135,32 @@ namespace data.fiscal.io
                 _clsBuffer = null;
             }
 
+            Configuration _varBuffer = _clsBuffer;
             String _fingerPrint = clsFingerPrint.Get();
 
             // Cache lookup keys follow the same precedence as the database search: explicit config
             // ID, then impersonated user name, then fingerprint plus Windows user. A buffer loaded
             // for a different key is ignored and the record is read again.
-            if (!clsFunction.IsEmpty(pConfigId) && (_clsBuffer != null))
+            if (!clsFunction.IsEmpty(pConfigId) && (_varBuffer != null))
             {
-                if (clsFunction.IsEqual(_clsBuffer.ID, pConfigId))
+                if (clsFunction.IsEqual(_varBuffer.ID, pConfigId))
                 {
-                    return _clsBuffer.GetClone();
+                    return _varBuffer.GetClone();
                 }
             }
-            else if (!clsFunction.IsEmpty(_ExtUserName) && (_clsBuffer != null))
+            else if (!clsFunction.IsEmpty(_ExtUserName) && (_varBuffer != null))
             {
-                if (clsFunction.IsEqual(_clsBuffer.ID, _ExtUserName))
+                if (clsFunction.IsEqual(_varBuffer.ID, _ExtUserName))
                 {
-                    return _clsBuffer.GetClone();
+                    return _varBuffer.GetClone();
                 }
             }
-            else if ((_clsBuffer != null))
+            else if ((_varBuffer != null))
             {
                 String _searchId = _fingerPrint + "-" + Environment.UserName;
-                if (clsFunction.IsEqual(_clsBuffer.ID, _searchId))
+                if (clsFunction.IsEqual(_varBuffer.ID, _searchId))
                 {
-                    return _clsBuffer.GetClone();
+                    return _varBuffer.GetClone();
                 }
             }
 

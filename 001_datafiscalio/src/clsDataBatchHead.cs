@@ -35,8 +35,9 @@ namespace data.fiscal.io
         public async Task<BatchHead> funcGetItemByKeyAsync(string pBthId)      // -----
         {                                                                      // -----
             if ( clsFunction.IsEmpty(pBthId) ) { return null; }              // -----
-            if ( clsFunction.IsEqual(pBthId, _clsBuffer.BthId) )
-            { return _clsBuffer.GetClone(); }                                  // -----
+            var varBuffer = _clsBuffer;
+            if ( clsFunction.IsEqual(pBthId, varBuffer.BthId) )
+            { return varBuffer.GetClone(); }                                   // -----
             string varSqlStr = $"BthId = '{pBthId?.Replace("'", "''")}'";     // -----
             BatchHead vclsRetObject =
                  (await funcGetByFilterAsync(varSqlStr, "", 0, 0))             // -----
@@ -52,8 +53,9 @@ namespace data.fiscal.io
                funcGetItemByGuidAsync(string pBthGuid)                     // -----
         {                                                                      // -----
             if ( clsFunction.IsEmpty(pBthGuid) ) { return null; }              // -----
-            if ( clsFunction.IsEqual(pBthGuid, _clsBuffer.BthGuid) )
-            { return _clsBuffer.GetClone(); }                                  // -----
+            var varBuffer = _clsBuffer;
+            if ( clsFunction.IsEqual(pBthGuid, varBuffer.BthGuid) )
+            { return varBuffer.GetClone(); }                                   // -----
             string varSqlStr =
                  $"BthGuid = '{pBthGuid?.Replace("'", "''")}'";                // -----
             BatchHead vclsRetObject =

@@ -78,10 +78,11 @@ namespace data.fiscal.io
 
 			// The single-item cache answers only when both batch and document key match, and
 			// returns a copy.
-			if (pBtiBatch.IsEqual(_clsBuffer.BtiBatch) && 
-				pBtiDocKey.IsEqual(_clsBuffer.BtiDocKey))
+			var varBuffer = _clsBuffer;
+			if (pBtiBatch.IsEqual(varBuffer.BtiBatch) && 
+				pBtiDocKey.IsEqual(varBuffer.BtiDocKey))
 			{
-				return _clsBuffer.GetClone();
+				return varBuffer.GetClone();
 			}
 
 			string varSqlKey = "BtiBatch = '" + pBtiBatch?.Replace("'", "''") + "' AND BtiDocKey  = '" + pBtiDocKey?.Replace("'", "''") + "'";

@@ -46,7 +46,8 @@ namespace data.fiscal.io
         {
             // The static buffer acts as a one-item cache shared by all instances; on a match a
             // clone is returned so callers cannot alter the cached copy.
-            if (_clsBuffer.Filial.IsEqual(pFilial) &&  _clsBuffer.Chave.IsEqual(pChave)) return _clsBuffer.GetClone();
+            var varBuffer = _clsBuffer;
+            if (varBuffer.Filial.IsEqual(pFilial) &&  varBuffer.Chave.IsEqual(pChave)) return varBuffer.GetClone();
             _clsBuffer = new Document();
 
             string varClause = "Filial = '" + funcSqlText(pFilial) + "'";
@@ -160,8 +161,9 @@ namespace data.fiscal.io
 
         public async Task<Document> funcGetItemByChaveHasXmlAsync(string pChave)
         {
-            if (_clsBuffer.Chave.IsEqual(pChave) && _clsBuffer.HasXml.IsEqual("X"))
-                return _clsBuffer.GetClone();
+            var varBuffer = _clsBuffer;
+            if (varBuffer.Chave.IsEqual(pChave) && varBuffer.HasXml.IsEqual("X"))
+                return varBuffer.GetClone();
 
             _clsBuffer = new Document();
             var varStrWhere = "Chave = '" + funcSqlText(pChave) + "' AND HasXml = 'X'";
@@ -174,7 +176,8 @@ namespace data.fiscal.io
         {
             // As in the other lookups, this hit returns a clone of the buffer, so a caller that
             // changes the result does not change the cached copy.
-            if (_clsBuffer.Chave.IsEqual(pChave)) return _clsBuffer.GetClone();
+            var varBuffer = _clsBuffer;
+            if (varBuffer.Chave.IsEqual(pChave)) return varBuffer.GetClone();
             _clsBuffer = new Document();
             var varStrWhere = "Chave = '" + funcSqlText(pChave) + "'";
             var varClsDoc = (await funcGetByFilterAsync(varStrWhere).ConfigureAwait(false)).FirstOrDefault();

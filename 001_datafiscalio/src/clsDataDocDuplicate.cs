@@ -91,8 +91,9 @@ namespace data.fiscal.io
         public async Task<DocDuplicate> funcGetItemByKeyAsync(String pChave, String pNDup)
         {
             // Served from the buffer only when both Chave and nDup match; the caller gets a copy.
-            if (clsFunction.IsEqual(_clsBuffer.Chave, pChave) && clsFunction.IsEqual(_clsBuffer.nDup, pNDup))
-                return _clsBuffer.GetClone();
+            var varCached = _clsBuffer;
+            if (clsFunction.IsEqual(varCached.Chave, pChave) && clsFunction.IsEqual(varCached.nDup, pNDup))
+                return varCached.GetClone();
 
 
             _clsBuffer = new DocDuplicate();

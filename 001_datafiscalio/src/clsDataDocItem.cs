@@ -44,11 +44,12 @@ namespace data.fiscal.io
         /// </summary>
         public async Task<DocItem> funcGetItemByKeyAsync(string pChave, string pNItem)
         {
-            if(clsFunction.IsEqual(_clsBuffer.Chave, pChave) &&
-               clsFunction.IsEqual(_clsBuffer.nItem, pNItem)
+            var varBuffer = _clsBuffer;
+            if(clsFunction.IsEqual(varBuffer.Chave, pChave) &&
+               clsFunction.IsEqual(varBuffer.nItem, pNItem)
                )
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
 
             // The buffer is cleared before the query, so a lookup that finds nothing leaves no

@@ -47,9 +47,10 @@ namespace data.fiscal.io
             if (clsFunction.IsEmpty(pFilial)) return null;
             if (clsFunction.IsEmpty(pDueNum)) return null;
 
-            if (clsFunction.IsEqual(_clsBuffer.Filial, pFilial))
-                if (clsFunction.IsEqual(_clsBuffer.Num, pDueNum))
-                    return _clsBuffer.GetClone();
+            var varBuffer = _clsBuffer;
+            if (clsFunction.IsEqual(varBuffer.Filial, pFilial))
+                if (clsFunction.IsEqual(varBuffer.Num, pDueNum))
+                    return varBuffer.GetClone();
 
             string varSql = " Filial = '" + funcSqlValue(pFilial) + "' AND Num = '" + funcSqlValue(pDueNum) + "'";
 

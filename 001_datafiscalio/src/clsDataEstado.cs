@@ -23,10 +23,11 @@ namespace data.fiscal.io
             {
                 return null;
             }
-            if (pCode.Equals(_clsBuffer.Code))
+            var varBuffer = _clsBuffer;
+            if (pCode.Equals(varBuffer.Code))
             {
                 // Returns a clone here, while the lookup below returns the cached object itself.
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
             _clsBuffer = new Estado();
             if (_clsBufferList.Count <= 0)
@@ -48,9 +49,10 @@ namespace data.fiscal.io
             {
                 return null;
             }
-            if (pSigla.Equals(_clsBuffer.Sigla))
+            var varBuffer = _clsBuffer;
+            if (pSigla.Equals(varBuffer.Sigla))
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
             _clsBuffer = new Estado();
             if (_clsBufferList.Count <= 0)

@@ -28,9 +28,10 @@ namespace data.fiscal.io
 
 			// A repeat lookup of the last key returns a copy of the single-item cache, so callers
 			// never change the cached object.
-			if (pGuid.Equals(_clsBuffer.plGuid))
+			var varBuffer = _clsBuffer;
+			if (pGuid.Equals(varBuffer.plGuid))
 			{
-				return _clsBuffer.GetClone();
+				return varBuffer.GetClone();
 			}
 			_clsBuffer = new Plugin();
 

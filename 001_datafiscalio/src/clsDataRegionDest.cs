@@ -31,9 +31,10 @@ namespace data.fiscal.io
         {
             // A buffer hit needs both key parts to match. It returns a copy so callers cannot
             // alter the buffered record.
-            if (clsFunction.IsEqual(pRegion, _clsBuffer.REGION) && clsFunction.IsEqual(pWbsIdn, _clsBuffer.WBSIDN))
+            var varBuffer = _clsBuffer;
+            if (clsFunction.IsEqual(pRegion, varBuffer.REGION) && clsFunction.IsEqual(pWbsIdn, varBuffer.WBSIDN))
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
 
             string varFilter = "Region = '" + funcEscapeSql(pRegion) + "' and WbsIdn = '" + funcEscapeSql(pWbsIdn) + "'";

@@ -88,13 +88,14 @@ namespace data.fiscal.io
 
         public async Task<ScanOutHead> funcGetItemByKeyAsync(string pFilial, string pState, string pModel, string pSerie)
         {
-            if (clsFunction.IsEqual(_clsBuffer.Filial, pFilial) &&
-                clsFunction.IsEqual(_clsBuffer.DocState, pState) &&
-                clsFunction.IsEqual(_clsBuffer.Model, pModel) &&
-                clsFunction.IsEqual(_clsBuffer.Serie, pSerie)
+            var varBuffer = _clsBuffer;
+            if (clsFunction.IsEqual(varBuffer.Filial, pFilial) &&
+                clsFunction.IsEqual(varBuffer.DocState, pState) &&
+                clsFunction.IsEqual(varBuffer.Model, pModel) &&
+                clsFunction.IsEqual(varBuffer.Serie, pSerie)
                )
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
 
             _clsBuffer = new ScanOutHead();

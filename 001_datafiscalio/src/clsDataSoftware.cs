@@ -24,9 +24,10 @@ namespace data.fiscal.io
         public async Task<Software> funcGetItemByKeyAsync(string pSoftId)
         {
             // Equals is called on pSoftId, so a null key cannot be passed here.
-            if (pSoftId.Equals(_clsBuffer.SoftId))
+            var varBuffer = _clsBuffer;
+            if (pSoftId.Equals(varBuffer.SoftId))
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
 
             // The buffer is emptied before querying, so a miss leaves no record from an earlier
@@ -47,9 +48,10 @@ namespace data.fiscal.io
         {
             // Both lookups share one buffer, so a record loaded by SoftId also answers a matching
             // SoftExtId lookup.
-            if (pSoftExtId.Equals(_clsBuffer.SoftExtId))
+            var varBuffer = _clsBuffer;
+            if (pSoftExtId.Equals(varBuffer.SoftExtId))
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
 
             _clsBuffer = new Software();

@@ -95,9 +95,10 @@ namespace data.fiscal.io
                 return null;
             }
 
-            if (pCode.Equals(_clsBuffer.Code))
+            var varBuffer = _clsBuffer;
+            if (pCode.Equals(varBuffer.Code))
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
 
             // The cached full list is searched first. The database query below runs only for codes
@@ -146,9 +147,10 @@ namespace data.fiscal.io
             }
 
             // Name lookups share the same single buffer as code lookups.
-            if (pName.Equals(_clsBuffer.Nome))
+            var varBuffer = _clsBuffer;
+            if (pName.Equals(varBuffer.Nome))
             {
-                return _clsBuffer.GetClone();
+                return varBuffer.GetClone();
             }
 
             if (_clsBufferListGlobal.Count <= 0)

@@ -187,9 +187,10 @@ namespace data.fiscal.io
     public async Task<TaskAction> funcGetItemByKeyAsync(string pTaskId)
     {
       //Verificar se o item já está no Buffer
-      if (clsFunction.IsEqual(_clsBuffer.TaskId, pTaskId))
+      var varBuffer = _clsBuffer;
+      if (clsFunction.IsEqual(varBuffer.TaskId, pTaskId))
       {
-        return _clsBuffer.GetClone();
+        return varBuffer.GetClone();
       }
 
       var varSql = string.Empty;

@@ -16,8 +16,9 @@ namespace data.fiscal.io
 
     public async Task<UserUsage> funcGetItemByKeyAsync(string pProfile, string pDate, string pPointer)
     {
-      if (clsFunction.IsEqual(_clsBuffer.Profile, pProfile) && clsFunction.IsEqual(_clsBuffer.uuDateDay, pDate) && clsFunction.IsEqual(_clsBuffer.uuPointer, pPointer))
-        return _clsBuffer.GetClone();
+      var varBuffer = _clsBuffer;
+      if (clsFunction.IsEqual(varBuffer.Profile, pProfile) && clsFunction.IsEqual(varBuffer.uuDateDay, pDate) && clsFunction.IsEqual(varBuffer.uuPointer, pPointer))
+        return varBuffer.GetClone();
 
       string varFilter = " Profile = '" + funcSqlValue(pProfile) + "'";
       varFilter += " AND uuDateDay = '" + funcSqlValue(pDate) + "'";

@@ -26,7 +26,7 @@ namespace data.fiscal.io
             var varBuffer = _clsBuffer;
             if (pCode.Equals(varBuffer.Code))
             {
-                // Returns a clone here, while the lookup below returns the cached object itself.
+                // Returns a clone here, as the lookup below does.
                 return varBuffer.GetClone();
             }
             _clsBuffer = new Estado();
@@ -40,7 +40,7 @@ namespace data.fiscal.io
             {
                 _clsBuffer = varEstado.GetClone();
             }
-            return varEstado;
+            return varEstado?.GetClone();
         }
 
         public async Task<Estado> funcGetItemBySiglaAsync(string pSigla)
@@ -64,7 +64,7 @@ namespace data.fiscal.io
             {
                 _clsBuffer = varEstado.GetClone();
             }
-            return varEstado;
+            return varEstado?.GetClone();
         }
 
         public async Task<List<Estado>> funcGetListAsync(bool pWthAN)

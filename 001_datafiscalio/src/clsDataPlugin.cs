@@ -47,9 +47,9 @@ namespace data.fiscal.io
 				_clsBuffer = varclsItem.GetClone();
 			}
 
-			// Returns the list entry itself, not a copy, so changes by the caller reach the shared
+			// Returns a copy of the list entry, so changes by the caller do not reach the shared
 			// list.
-			return varclsItem;
+			return varclsItem?.GetClone();
 		}
 
 		public async Task<List<Plugin>> funcGetListAsync()

@@ -430,7 +430,7 @@ namespace data.fiscal.io
 
             // mbNextAppear defaults to 1 day; shown yesterday 10:00 and checked today 09:00 gives
             // 0.96 days, so not yet.
-            int varBehaviorDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbNextAppear, 1);
+            int varBehaviorDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbNextAppear, clsMktBannerSqlHelper.DEFAULT_NEXT_APPEAR);
             DateTime varDtLast = clsFunction.funcGetDateTime(pBanner.mbLastShow);
 
             return (varDtCurrent.Subtract(varDtLast).TotalDays >= varBehaviorDays);
@@ -591,7 +591,7 @@ namespace data.fiscal.io
         private async Task<bool> funcIsFirstAppearOkAsync(MktBanner pBanner, DateTime pDtCurrent)
         {
             // mbFirstAppear defaults to 1 day; zero or less disables the check.
-            int varFirstAppearDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbFirstAppear, 1);
+            int varFirstAppearDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbFirstAppear, clsMktBannerSqlHelper.DEFAULT_FIRST_APPEAR);
             if (varFirstAppearDays <= 0)
                 return true;
 
@@ -625,7 +625,7 @@ namespace data.fiscal.io
                 return true;
 
             // Defaults to 60 days of hiding since the last show.
-            int varHideAppearDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbHideAppear, 60);
+            int varHideAppearDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbHideAppear, clsMktBannerSqlHelper.DEFAULT_HIDE_APPEAR);
             if (clsFunction.IsEmpty(pBanner.mbLastShow))
                 return true;
 
@@ -661,7 +661,7 @@ namespace data.fiscal.io
 
             // The same mbHideAppear interval, default 60 days, resets the counter, e.g. max 3
             // reached and last shown 61 days ago resets to 0.
-            int varResetDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbHideAppear, 60);
+            int varResetDays = clsMktBannerSqlHelper.funcGetBehaviorDays(pBanner.mbHideAppear, clsMktBannerSqlHelper.DEFAULT_HIDE_APPEAR);
             DateTime varDtLast = clsFunction.funcGetDateTime(pBanner.mbLastShow);
             if (pDtCurrent.Subtract(varDtLast).TotalDays < varResetDays)
                 return false;
@@ -723,7 +723,7 @@ namespace data.fiscal.io
                     System.Threading.Tasks.Task<object> varTaskQuery = varclsDatabase.funcEscalarAsync(pCountSql);
                     // Waits at most 5 seconds; on timeout the query task is not cancelled and
                     // keeps running while an error is returned.
-                    bool blnComplete = await varTaskQuery.WaitAsync(TimeSpan.FromSeconds(5));
+                    bool blnComplete = await varTaskQuery.WaitAsync(TimeSpan.FromSeconds(clsMktBannerMetadata.SQL_FILTER_TIMEOUT_SECONDS));
                     if (!blnComplete)
                     {
                         varclsReturnFunc.AddError("9999", "MktBanner SQL filter timeout");

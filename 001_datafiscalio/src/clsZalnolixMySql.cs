@@ -994,8 +994,7 @@ namespace data.fiscal.io
             if (vDataQuant == null)
                 vDataQuant = new DataQuant();
 
-            // The cast drops the decimals, so 12.75 MB is returned as 12.
-            return (long)vDataQuant.Quant;
+            return vDataQuant.Quant;
 
         }//Fim função
 

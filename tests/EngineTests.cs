@@ -79,6 +79,7 @@ namespace tests
             Assert.Equal(varCases["ORACLE|"], ((clsZalnolixOracle)await varFactory.funcGetClassAsync("ORACLE", "")).funcGetSqlPage<Tag>("Code LIKE 'E%'", "Code", 2, 1));
             Assert.Equal(varCases["SYBASE|"], ((clsZalnolixSyBase)await varFactory.funcGetClassAsync("SYBASE", "")).funcGetSqlPage<Tag>("Code LIKE 'E%'", "Code", 2, 1));
             Assert.Equal(varCases["FIREBIRD|"], ((data.zalsaria.clsZalnolixFirebird)await varFactory.funcGetClassAsync("FIREBIRD", "")).funcGetSqlPage<Tag>("Code LIKE 'E%'", "Code", 2, 1));
+            Assert.Equal(varCases["SQLSERVER|"], ((clsZalnolixSqlServer)await varFactory.funcGetClassAsync("SQLSERVER", "")).funcGetSqlPage<Tag>("Code LIKE 'E%'", "Code", 2, 1));
         }
 
         /// <summary>

@@ -55,7 +55,7 @@ namespace data.fiscal.io
         }
         public string funcGetSqlPage<T>(string pFilter, string pOrder, int pPageSize = 0, long pStart = 0, Type pObjType = null, string ptableName = null, string pSelect = "*")
         {
-            return funcGetSqlPage<T>(pFilter, pOrder, pPageSize, pStart, pObjType, ptableName, pSelect);
+            return base.funcGetSqlPage<T>(pFilter, pOrder, pPageSize, pStart, pObjType, ptableName, pSelect);
         }
         /// <summary>
         /// Safe to call more than once, because the field is set to null after the first call.

@@ -401,8 +401,8 @@ namespace data.fiscal.io.Engineer
         }
 
         /// <summary>
-        /// Parameters are added key, field, blob while the SQL needs field, blob, key, so
-        /// positional binding puts the wrong values in the wrong places.
+        /// Parameters are added field, blob, key, the order of the SQL's placeholders,
+        /// since binding is positional.
         /// </summary>
         public async Task<int> funcUpdateBinaryAsync(string pTableName, string pKeyName, string pKeyValue, string pFieldName, string pFieldValue, string pFieldBin, MemoryStream pMemoryStream)
         {
@@ -414,9 +414,9 @@ namespace data.fiscal.io.Engineer
                 {
                     pMemoryStream.Position = 0;
                     varCommand.CommandTimeout = clsFunction.funcGetZalnolixCommandTimeout();
-                    varCommand.Parameters.AddWithValue("@" + pKeyName, OleDbType.VarChar).Value = pKeyValue;
                     varCommand.Parameters.AddWithValue("@" + pFieldName, OleDbType.VarChar).Value = pFieldValue;
                     varCommand.Parameters.AddWithValue("@" + pFieldBin, pMemoryStream.ToArray());
+                    varCommand.Parameters.AddWithValue("@" + pKeyName, OleDbType.VarChar).Value = pKeyValue;
                     return await varCommand.ExecuteNonQueryAsync();
                 }
             }, false);

@@ -174,6 +174,9 @@ namespace tests
             await varDataAlert.funcResetBufferAsync();
             var varConfig = await new clsDataConfig().funcGetItemByKeyAsync("", true);
             Assert.Equal(varConfig.ID, (await varDataAlert.funcGetItemByKeyAsync("SER10", "EXPIRE-30")).Profile);
+            var varDataOtherAlert = new clsDataCertAlert(new Configuration { ID = "OTHER" });
+            await varDataOtherAlert.funcInsertAsync(new CertAlert { CrtSerial = "SER10", AlertType = "EXPIRE-7" });
+            Assert.Equal("OTHER", (await varDataOtherAlert.funcGetItemByKeyAsync("SER10", "EXPIRE-7")).Profile);
 
             await varDataContent.funcDeleteAsync(varContent);
             Assert.Null(await varDataCert.funcGetItemByKeyAsync("SER10"));
@@ -204,6 +207,10 @@ namespace tests
             Assert.Equal("Twice 2", (await varDataFilial.funcGetItemByKeyAsync(varFilial.CNPJ)).Nome);
             Assert.Equal("A2", (await varDataCert.funcGetItemByKeyAsync("SER12")).CrtType);
             Assert.NotNull(await varDataAlert.funcGetItemByKeyAsync("SER12", "EXPIRE-2"));
+            varFilial.Nome = "Twice 3";
+            await varDataFilial.funcUpdateAsync(varFilial, null, false);
+            await varDataFilial.funcResetBufferAsync();
+            Assert.Equal("Twice 3", (await varDataFilial.funcGetItemByKeyAsync(varFilial.CNPJ)).Nome);
             await varDataCert.funcDeleteAsync(varCert);
             await varDataFilial.funcDeleteAsync(varFilial);
 

@@ -100,7 +100,7 @@ namespace data.fiscal.io
                 return null;
             }
 
-            Configuration varConfig = await _clsDataConfig.funcGetItemByKeyAsync("", true);
+            Configuration varConfig = _clsConfig ?? await _clsDataConfig.funcGetItemByKeyAsync("", true);
             if (varConfig == null)
             {
                 return null;

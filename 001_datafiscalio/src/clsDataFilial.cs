@@ -848,7 +848,7 @@ namespace data.fiscal.io
         {
             if (pClone == null)
             {
-                pClone = pObject.GetClone();
+                return await funcUpdateAsync(pObject, pLogUserFields);
             }
 
             // Nothing changed: no write, no sync entry, no buffer update.
